@@ -1,0 +1,102 @@
+using Common.Define;
+using Common.Define.Configure;
+using Model;
+using Model.Models.SessionModel;
+using System;
+using System.Linq;
+using System.Web;
+using System.Web.SessionState;
+
+namespace velroVik.admin.page.ashx
+{
+    /// <summary>
+    /// BaseHandle 基类
+    /// </summary>
+    public class BaseHandle : IHttpHandler, IRequiresSessionState
+    {
+        protected velroVikEntities db = new velroVikEntities();
+
+
+        protected SessionModel sessionModel = null;
+        /// <summary>
+        /// 用户配置权限
+        /// </summary>
+        public Sys_Permission permission = null;
+        /// <summary>
+        /// 日志实体
+        /// </summary>
+        protected Sys_OperLog operLog = null;
+
+        protected bool ax = true;
+
+        public void ProcessRequest(HttpContext context)
+        {
+            context.Response.ContentType = "text/plain";
+
+            if (context.Session["id"] != null)
+            {
+                int id = Convert.ToInt32(context.Session["id"]);
+                string strSql = " select a.id ,a.adminName,a.roleId from Sys_Admin a";
+                strSql = strSql + " inner join Sys_Role r on a.roleId=r.id";
+                strSql = strSql + " where a.id = " + id;
+
+                sessionModel = db.Database.SqlQuery<SessionModel>(strSql).FirstOrDefault();
+
+                operLog = new Sys_OperLog();
+                operLog.operatorId = sessionModel.id;
+
+            }
+            else
+            {
+                LogHelper.LogInfo(GetType(), "BaseHandle Session 为空！");
+            }
+            AjaxProcess(context);
+        }
+
+        public void CheckRole(string menuUrl, bool flag = true)
+        {
+            if (flag)
+            {
+                var menu = db.Sys_Menu.Where(m => m.menuUrl == menuUrl).FirstOrDefault();
+                string menuSn = menu == null ? "" : menu.menuSn;
+                permission = db.Sys_Permission.Where(p => p.roleId == sessionModel.roleId && p.menuSn == menuSn).FirstOrDefault();
+                if (permission != null)
+                {
+                    if (!permission.buttonIds.Contains(((int)OperatorType.Search).ToString()))
+                    {
+                        return;
+                    }
+                }
+                else
+                {
+                    return;
+                }
+            }
+            else
+            {
+                permission = new Sys_Permission();
+                var every = "";
+                foreach (int current in Enum.GetValues(typeof(OperatorType)))
+                {
+                    every += current + ",";
+                }
+                every = every == "" ? "" : every.Substring(0, every.Length - 1);
+                permission.buttonIds = every;
+            }
+        }
+        /// <summary>
+        /// 前台Ajax请求都会跳转到这个方法
+        /// </summary>
+        /// <param name="context"></param>
+        public virtual void AjaxProcess(HttpContext context)
+        { }
+
+        public bool IsReusable
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}
