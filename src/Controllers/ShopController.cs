@@ -1,13 +1,8 @@
 using Common;
 using Common.API;
-using Common.Controllers;
-using Common.DataAccess;
 using Common.Define;
-using Common.Enums;
 using Model;
-using Model.TemplateModel;
 using Newtonsoft.Json;
-using Swagger.Net.Annotations;
 using System;
 using System.Data.Entity;
 using System.Linq;

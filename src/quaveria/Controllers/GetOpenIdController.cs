@@ -1,23 +1,15 @@
 using Common;
 using Common.API;
-using Common.Client;
-using Common.Controllers;
-using Common.DataAccess;
 using Common.Define;
-using Common.Enums;
 using Model;
-using Model.TemplateModel;
 using Newtonsoft.Json;
-using Swagger.Net.Annotations;
 using System;
 using System.Data.Entity;
 using System.Linq;
 using System.Net.Http;
 using System.Transactions;
 using System.Web.Http;
-using System.Web.Http.Cors;
 using velroVik.Models.QueryModel;
-using torvefen.Controllers;
 using torvefen.Models.ResultModel;
 
 namespace quaveria.Controllers

@@ -1,7 +1,7 @@
 using Common;
 using Common.API;
 using Common.Define;
-using Common.Define.Configure;
+using static Common.Define.Configure;
 using Model;
 using System;
 using System.Collections.Specialized;

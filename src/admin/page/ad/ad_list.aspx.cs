@@ -1,6 +1,6 @@
 using Common;
 using Common.Define;
-using Common.Define.Configure;
+using static Common.Define.Configure;
 using System;
 using System.Linq;
 using System.Web;

@@ -1,5 +1,5 @@
 using Common.Define;
-using Common.Define.Configure;
+using static Common.Define.Configure;
 using Model;
 using Model.Models.SessionModel;
 using System;

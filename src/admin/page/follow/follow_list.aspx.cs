@@ -5,13 +5,10 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Data.Entity;
 using Common;
-using Common.Code;
 using Common.Define;
 using Common.API;
 using Model;
 using System.Data.SqlClient;
-using Common.CommonDAL;
-using EntityFramework.Extensions;
 
 
 namespace velroVik.admin.page.follow
