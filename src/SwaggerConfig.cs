@@ -28,9 +28,9 @@ namespace velroVik
 
         protected static string GetXmlCommentsPath(string name)
         {
-            // Builds a Windows-style path, for example base "C:\site\" and name "velroVik" give
-            // "C:\site\\bin\velroVik.XML".
-            return string.Format(@"{0}\bin\{1}.XML", AppDomain.CurrentDomain.BaseDirectory, name);
+            // Builds the path with the system's separator, for example base "/site/" and name
+            // "velroVik" give "/site/bin/velroVik.XML".
+            return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin", name + ".XML");
         }
     }
 }

@@ -2,6 +2,7 @@ using Common;
 using log4net.Config;
 using System.Web.Http;
 using velroVik.Filters;
+using velroVik.App_Start;
 
 namespace velroVik
 {
@@ -9,7 +10,11 @@ namespace velroVik
     {
         protected void Application_Start()
         {
+            // The docs route goes in before the default API route (SwaggerNet.PreStart says why).
+            SwaggerNet.PreStart();
             GlobalConfiguration.Configure(WebApiConfig.Register);
+            SwaggerNet.PostStart();
+            SwaggerConfig.Register();
             XmlConfigurator.Configure();
         }
     }

@@ -79,7 +79,7 @@ namespace velroVik.Controllers
                         string shopLogo = "";
                         if (!string.IsNullOrEmpty(entity.shopLogo) && entity.shopLogo.Contains("base64"))
                         {
-                            shopLogo = upload.UploadImageByBase64String("shop", entity.shopLogo);
+                            shopLogo = admin.page.ashx.common.upload.Base64ToImage("shop", entity.shopLogo);
                         }
                         shop.shopLogo = shopLogo;
 
@@ -150,7 +150,7 @@ namespace velroVik.Controllers
                         string shopLogo = "";
                         if (!string.IsNullOrEmpty(entity.shopLogo) && entity.shopLogo.Contains("base64"))
                         {
-                            shopLogo = upload.UploadImageByBase64String("shop", entity.shopLogo);
+                            shopLogo = admin.page.ashx.common.upload.Base64ToImage("shop", entity.shopLogo);
                         }
                         shop.shopLogo = shopLogo;
 

@@ -44,7 +44,7 @@ namespace quaveria.Controllers
             {
                 string res = string.Empty;
 
-                string url = "https://api.weixin.qq.com/sns/jscode2session?appid=YOUR_APP_ID&secret=YOUR_APP_SECRET&js_code=" + entity.code + "&grant_type=authorization_code";
+                string url = System.Configuration.ConfigurationManager.AppSettings["WeChatApiUrl"] + "/sns/jscode2session?appid=YOUR_APP_ID&secret=YOUR_APP_SECRET&js_code=" + entity.code + "&grant_type=authorization_code";
                 res = RequestHelper.RequestGet(url);
                 resultInfo.body = res;
             }

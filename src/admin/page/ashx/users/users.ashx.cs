@@ -18,9 +18,7 @@ namespace velroVik.admin.page.ashx.users
     public class users : BaseHandle
     {
         /// <summary>
-        /// Sum columns filled by name from the query aliases. The query aliases type 30 as
-        /// recommendAmount, which does not match recommendInAmount, so that property is not filled
-        /// by that column.
+        /// Sum columns filled by name from the query aliases.
         /// </summary>
         public class UserResult : User_Users
         {
@@ -31,7 +29,7 @@ namespace velroVik.admin.page.ashx.users
             //分享币
             public decimal shareAmount { get; set; }
             //推荐币
-            public decimal recommendInAmount { get; set; }
+            public decimal recommendAmount { get; set; }
             //提现币
             public decimal withAmount { get; set; }
             //提现中币

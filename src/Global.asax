@@ -1,0 +1,1 @@
+<%@ Application Codebehind="WebApiApplication.cs" Inherits="velroVik.WebApiApplication" Language="C#" %>

@@ -1,0 +1,12 @@
+namespace Model.Models.SessionModel
+{
+    /// <summary>
+    /// 登录管理员
+    /// </summary>
+    public class SessionModel
+    {
+        public int id { get; set; }
+        public string adminName { get; set; }
+        public int roleId { get; set; }
+    }
+}

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="fans.ashx.cs" Class="velroVik.admin.page.ashx.fans.fans" %>

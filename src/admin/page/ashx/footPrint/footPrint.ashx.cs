@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using Common.Define;
+using Model;
+using Newtonsoft.Json;
+using System.Data.SqlClient;
+using System.Text.RegularExpressions;
+
+namespace velroVik.admin.page.ashx.footPrint
+{
+    /// <summary>
+    /// 足迹 的摘要说明
+    /// </summary>
+    public class footPrint : BaseHandle
+    {
+        private bool isCheck = true;//是否验证
+        #region ajax的相关方法 isContext
+        public override void AjaxProcess(HttpContext context)
+        {
+            context.Response.ContentType = "text/plain";
+            var act = context.Request.Params["act"];
+            CheckRole("/admin/page/footPrint/footPrint_list.aspx", isCheck);//权限验证
+            if (act == "getList")
+            {
+                try
+                {
+                    int pageNumber = Convert.ToInt32(context.Request.Params["pageNumber"]);
+                    int pageSize = Convert.ToInt32(context.Request.Params["pageSize"]);
+                    string sortName = context.Request.Params["sortName"];
+                    string sortOrder = context.Request.Params["sortOrder"];
+
+                    int userId = string.IsNullOrEmpty(context.Request.Params["userId"]) ? 0 : Convert.ToInt32(context.Request.Params["userId"]);
+                    string nickName = context.Request.Params["nickName"].Trim();
+                    string adTitle = context.Request.Params["adTitle"].Trim();
+                    string start = context.Request.Params["start"];
+                    string end = context.Request.Params["end"];
+
+                    // 足迹：typeId 10（收藏 20，关注 30）
+                    string where = " typeId = 10 and isDelete = 2 ";
+                    List<SqlParameter> paras = new List<SqlParameter>();
+
+                    if (userId != 0)
+                    {
+                        where += " and r.userId = " + userId;
+                    }
+                    if (nickName != "")
+                    {
+                        where += " and u.nickName like @nickName";
+                        paras.Add(new SqlParameter("@nickName", "%" + nickName + "%"));
+                    }
+                    if (adTitle != "")
+                    {
+                        where += " and a.adTitle like @adTitle";
+                        paras.Add(new SqlParameter("@adTitle", "%" + adTitle + "%"));
+                    }
+                    if (start != "")
+                    {
+                        where += " and r.insDateTime >= @start";
+                        paras.Add(new SqlParameter("@start", start ?? ""));
+                    }
+                    if (end != "")
+                    {
+                        where += " and r.insDateTime <= @end";
+                        paras.Add(new SqlParameter("@end", end + " 23:59:59"));
+                    }
+
+                    //SQL
+                    string sql = "";
+
+                    sql += "SELECT TOP " + pageSize + " * FROM ";
+                    sql += "(SELECT ROW_NUMBER() OVER ( ORDER BY " + (string.IsNullOrEmpty(sortName) || !Regex.IsMatch(sortName, @"^[A-Za-z_][A-Za-z0-9_\.]*$") ? "r.id" : sortName) + " " + (string.Equals(sortOrder, "asc", StringComparison.OrdinalIgnoreCase) ? "asc" : "desc") + " ) AS rownumber,r.*,u.nickName,s.shopName,a.adTitle ";
+                    sql += " FROM AD_Records r ";
+                    sql += " inner join User_Users u on r.userId = u.id ";
+                    sql += " inner join Shop_Shop s on r.shopId = s.id ";
+                    sql += " inner join Shop_AD a on r.adId = a.id ";
+                    sql += " where " + where;
+                    sql += ")A where rownumber > " + (pageSize * (pageNumber - 1));
+
+
+                    var list = db.Database.SqlQuery<FootPrintResult>(sql, paras.ToArray()).ToList();
+
+                    //总数
+                    string sqlTotal = "SELECT COUNT(*) FROM AD_Records r inner join User_Users u on r.userId = u.id inner join Shop_Shop s on r.shopId = s.id inner join Shop_AD a on r.adId = a.id where  " + where;
+                    var total = db.Database.SqlQuery<int>(sqlTotal, paras.Select(p => new SqlParameter(p.ParameterName, p.Value)).ToArray()).FirstOrDefault();
+
+                    var jsonstr = JsonConvert.SerializeObject(list);
+                    context.Response.Write("{\"total\":" + total + ",\"rows\":" + jsonstr + "}");
+
+                    //记录日志
+                    SetLog.SetOperLog(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "足迹列表页面", (int)OperType.get, null, null, null);//日志
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.ErrorLog(GetType(), ex);
+                }
+            }
+        }
+        #endregion
+        public class FootPrintResult : AD_Records
+        {
+            public string nickName { get; set; }
+            public string shopName { get; set; }
+            public string adTitle { get; set; }
+        }
+        public bool IsReusable
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="role.ashx.cs" Class="velroVik.admin.page.ashx.role.role" %>

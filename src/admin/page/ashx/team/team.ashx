@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="team.ashx.cs" Class="velroVik.admin.page.ashx.team.team" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="users.ashx.cs" Class="velroVik.admin.page.ashx.users.users" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="with.ashx.cs" Class="velroVik.admin.page.ashx.with.with" %>

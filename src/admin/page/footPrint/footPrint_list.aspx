@@ -1,0 +1,48 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="footPrint_list.aspx.cs" Inherits="velroVik.admin.page.footPrint.footPrint_list" %>
+
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server">
+    <meta charset="utf-8" />
+    <title>足迹列表</title>
+    <link rel="stylesheet" href="../../css/admin.css" />
+    <script src="../../js/list.js"></script>
+</head>
+<body>
+    <form id="form1" runat="server" onsubmit="list.search(); return false;">
+        <div class="top">
+            后台管理：足迹列表
+            <a href="../welcome.aspx">首页</a>
+            <a href="javascript:void(0)" onclick="list.logout('../ashx/admin/admin.ashx', '../../login.aspx')">退出</a>
+        </div>
+        <div class="main">
+            <div class="filters">
+                昵称 <input type="text" id="nickName" name="nickName" />
+                广告标题 <input type="text" id="adTitle" name="adTitle" />
+                开始日期 <input type="date" id="start" name="start" />
+                结束日期 <input type="date" id="end" name="end" />
+                <button type="button" onclick="list.search()">查询</button>
+            </div>
+            <table id="list" class="grid">
+                <thead>
+                    <tr>
+                        <th data-field="id" data-sort="r.id">编号</th>
+                        <th data-field="nickName" data-sort="u.nickName">昵称</th>
+                        <th data-field="shopName" data-sort="s.shopName">门店名称</th>
+                        <th data-field="adTitle" data-sort="a.adTitle">广告标题</th>
+                        <th data-field="insDateTime" data-sort="r.insDateTime">时间</th>
+                    </tr>
+                </thead>
+                <tbody></tbody>
+            </table>
+            <div id="pager"></div>
+        </div>
+    </form>
+    <script>
+        list.init({
+            handler: '../ashx/footPrint/footPrint.ashx',
+            params: { userId: 'userId', nickName: 'nickName', adTitle: 'adTitle', start: 'start', end: 'end' }
+        });
+    </script>
+</body>
+</html>

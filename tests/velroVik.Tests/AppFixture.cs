@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Mono.Data.Sqlite;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace velroVik.Tests
+{
+    /// <summary>
+    /// Starts the program as the README does (the repaired xsp4 and the WeChat sign-in stand-in), on a
+    /// copy of src/ so that each run begins with a fresh database, and stops both at the end.
+    /// </summary>
+    public class AppFixture : IDisposable
+    {
+        public string Root { get; private set; }
+        public string WebRoot { get; private set; }
+        public string BaseUrl { get; private set; }
+        private readonly List<Process> processes = new List<Process>();
+
+        public AppFixture()
+        {
+            Root = FindRoot();
+            WebRoot = Path.Combine(Path.GetTempPath(), "velroVik-test-" + Guid.NewGuid().ToString("N"));
+            Copy(Path.Combine(Root, "src"), WebRoot);
+
+            int weChatPort = FreePort();
+            string config = File.ReadAllText(Path.Combine(WebRoot, "Web.config"));
+            config = config.Replace("http://127.0.0.1:8093", "http://127.0.0.1:" + weChatPort);
+            File.WriteAllText(Path.Combine(WebRoot, "Web.config"), config);
+            Start("mono", "\"" + Path.Combine(Root, "stubs/WeChatSignIn/bin/WeChatSignIn.exe") + "\" " + weChatPort);
+
+            int port = FreePort();
+            BaseUrl = "http://127.0.0.1:" + port + "/";
+            Start(Path.Combine(Root, "stubs/xsp4/xsp4"), "--root \"" + WebRoot + "\" --applications /:\"" + WebRoot + "\" --port " + port + " --address 127.0.0.1 --nonstop");
+
+            var deadline = DateTime.Now.AddSeconds(90);
+            while (true)
+            {
+                try
+                {
+                    using (var client = new HttpClient())
+                    {
+                        client.GetAsync(BaseUrl + "admin/login.aspx").Result.Content.ReadAsStringAsync().Wait();
+                    }
+                    break;
+                }
+                catch (Exception)
+                {
+                    if (DateTime.Now > deadline) throw new Exception("the program did not answer at " + BaseUrl);
+                    Thread.Sleep(500);
+                }
+            }
+        }
+
+        /// <summary>A browser-like client: its own cookie jar, and the Referer the pages send.</summary>
+        public HttpClient Browser(string referer = "admin/page/welcome.aspx")
+        {
+            var handler = new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true };
+            var client = new HttpClient(handler) { BaseAddress = new Uri(BaseUrl) };
+            client.DefaultRequestHeaders.Referrer = new Uri(BaseUrl + referer);
+            return client;
+        }
+
+        public JToken PostJson(string path, object body)
+        {
+            using (var client = new HttpClient { BaseAddress = new Uri(BaseUrl) })
+            {
+                var content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+                var text = client.PostAsync(path, content).Result.Content.ReadAsStringAsync().Result;
+                return JToken.Parse(text);
+            }
+        }
+
+        /// <summary>Runs SQL on the test copy's database (test data the program has no job to write).</summary>
+        public object Sql(string sql, params object[] values)
+        {
+            using (var conn = new SqliteConnection("Data Source=" + Path.Combine(WebRoot, "App_Data/velroVik.db")))
+            {
+                conn.Open();
+                using (var cmd = conn.CreateCommand())
+                {
+                    cmd.CommandText = sql;
+                    for (int i = 0; i < values.Length; i++) cmd.Parameters.Add(new SqliteParameter("@p" + i, values[i]));
+                    return cmd.ExecuteScalar();
+                }
+            }
+        }
+
+        private void Start(string file, string args)
+        {
+            var info = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            var p = Process.Start(info);
+            p.OutputDataReceived += (s, e) => { };
+            p.ErrorDataReceived += (s, e) => { };
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
+            processes.Add(p);
+        }
+
+        private static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        private static string FindRoot()
+        {
+            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "src/Web.config"))) dir = dir.Parent;
+            if (dir == null) throw new Exception("no src/Web.config above the test assembly");
+            return dir.FullName;
+        }
+
+        private static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (var file in Directory.GetFiles(from))
+            {
+                if (file.EndsWith(".db")) continue;
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            }
+            foreach (var dir in Directory.GetDirectories(from))
+            {
+                var name = Path.GetFileName(dir);
+                if (name == "obj" || name == "upload" || name == "log") continue;
+                Copy(dir, Path.Combine(to, name));
+            }
+        }
+
+        public void Dispose()
+        {
+            foreach (var p in processes)
+            {
+                try { if (!p.HasExited) { p.Kill(); p.WaitForExit(5000); } } catch (Exception) { }
+            }
+            try { Directory.Delete(WebRoot, true); } catch (Exception) { }
+        }
+    }
+
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<AppFixture> { }
+}
