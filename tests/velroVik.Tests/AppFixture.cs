@@ -58,6 +58,9 @@ namespace velroVik.Tests
                     Thread.Sleep(500);
                 }
             }
+            // The program creates its database on first use; a refused login makes it do so before a test's
+            // Sql would create an empty file in its place.
+            LogIn(Browser(), "-", "-");
         }
 
         /// <summary>A browser-like client: its own cookie jar, and the Referer the pages send.</summary>
@@ -67,6 +70,48 @@ namespace velroVik.Tests
             var client = new HttpClient(handler) { BaseAddress = new Uri(BaseUrl) };
             client.DefaultRequestHeaders.Referrer = new Uri(BaseUrl + referer);
             return client;
+        }
+
+        /// <summary>Logs in through the login page as a browser does; the client keeps the session cookie.</summary>
+        public string LogIn(HttpClient browser, string adminName = "admin", string password = "admin123")
+        {
+            return PostBack(browser, "admin/login.aspx", new Dictionary<string, string>
+            {
+                { "txtAdminName", adminName }, { "txtPassword", password }, { "btnLogin", "登录" }
+            });
+        }
+
+        /// <summary>
+        /// Opens a WebForms page, then posts its form back with the hidden fields it carries, the given
+        /// fields changed; answers the page that comes back.
+        /// </summary>
+        public static string PostBack(HttpClient browser, string page, IDictionary<string, string> fields)
+        {
+            string html = browser.GetStringAsync(page).Result;
+            var form = new Dictionary<string, string>();
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(html, "<input[^>]*>"))
+            {
+                var name = System.Text.RegularExpressions.Regex.Match(m.Value, "name=\"([^\"]*)\"");
+                var value = System.Text.RegularExpressions.Regex.Match(m.Value, "value=\"([^\"]*)\"");
+                var type = System.Text.RegularExpressions.Regex.Match(m.Value, "type=\"([^\"]*)\"");
+                if (!name.Success || type.Groups[1].Value == "submit" || type.Groups[1].Value == "checkbox") continue;
+                form[name.Groups[1].Value] = System.Net.WebUtility.HtmlDecode(value.Groups[1].Value);
+            }
+            foreach (var f in fields)
+            {
+                var key = form.Keys.FirstOrDefault(k => k == f.Key || k.EndsWith("$" + f.Key)) ?? f.Key;
+                form[key] = f.Value;
+            }
+            var answer = browser.PostAsync(page, new FormUrlEncodedContent(form)).Result;
+            return answer.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>Posts a form to a handler as the pages' script does; answers the text.</summary>
+        public static string PostForm(HttpClient browser, string path, params string[] pairs)
+        {
+            var form = new List<KeyValuePair<string, string>>();
+            for (int i = 0; i + 1 < pairs.Length; i += 2) form.Add(new KeyValuePair<string, string>(pairs[i], pairs[i + 1]));
+            return browser.PostAsync(path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
         }
 
         public JToken PostJson(string path, object body)
