@@ -97,11 +97,13 @@ namespace velroVik.admin.page.role
                             else
                             {
                                 PageHelper.Alert("提示！", "权限名称已存在！");
+                                success = false;
                             }
                         }
                         else
                         {
                             PageHelper.Alert("提示！", EnumExtension.GetEnumText(StatusCodeEnum.NoPermission));
+                            success = false;
                         }
                     }
                     //编辑
@@ -130,19 +132,21 @@ namespace velroVik.admin.page.role
                             else
                             {
                                 PageHelper.Alert("提示！", "权限名称已存在！");
+                                success = false;
                             }
                         }
                         else
                         {
                             PageHelper.Alert("提示！", EnumExtension.GetEnumText(StatusCodeEnum.NoPermission));
+                            success = false;
                         }
                     }
                     // Complete runs on every branch without an exception, including failed saves
                     // and refusals; only an exception rolls the work back.
                     scope.Complete();
                 }
-                // success starts as true, so refused or duplicate cases also redirect, and the
-                // alert set before may never be seen.
+                // Refused, duplicate and failed saves clear success, so the page stays and shows its
+                // alert.
                 if (success)
                 {
                     string query2 = System.Web.HttpContext.Current.Request.Url.Query;
