@@ -29,21 +29,26 @@ namespace SqlServerStandIn
         public static SharedTransaction Join(System.Transactions.Transaction transaction, string file)
         {
             string key = KeyOf(transaction, file);
+            SharedTransaction shared;
             lock (open)
             {
-                SharedTransaction shared;
                 if (open.TryGetValue(key, out shared))
                 {
                     return shared;
                 }
-                shared = new SharedTransaction { Key = key };
-                shared.Connection = StandInConnection.OpenSqlite(file);
-                // Serializable: BEGIN IMMEDIATE, the write lock is taken (or waited for) at once.
-                shared.Transaction = shared.Connection.BeginTransaction(System.Data.IsolationLevel.Serializable);
-                transaction.EnlistVolatile(shared, EnlistmentOptions.None);
-                open.Add(key, shared);
-                return shared;
             }
+            // Begun outside the lock: BEGIN IMMEDIATE may wait for another scope to finish, and
+            // that scope may need the lock to join or to end.
+            shared = new SharedTransaction { Key = key };
+            shared.Connection = StandInConnection.OpenSqlite(file);
+            // Serializable: BEGIN IMMEDIATE, the write lock is taken (or waited for) at once.
+            shared.Transaction = shared.Connection.BeginTransaction(System.Data.IsolationLevel.Serializable);
+            lock (open)
+            {
+                open.Add(key, shared);
+            }
+            transaction.EnlistVolatile(shared, EnlistmentOptions.None);
+            return shared;
         }
 
         public void Prepare(PreparingEnlistment preparingEnlistment)
