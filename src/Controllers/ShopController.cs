@@ -142,12 +142,14 @@ namespace velroVik.Controllers
                 var loginUser = db.User_Users.FirstOrDefault(u => u.id == entity.userId);
                 if (loginUser != null)
                 {
-                    var shop = db.Shop_Shop.FirstOrDefault(s => s.id == entity.shopId);
+                    // Only the user's own shop is edited; another user's shop counts as not existing.
+                    var shop = db.Shop_Shop.FirstOrDefault(s => s.id == entity.shopId && s.userId == entity.userId);
                     if (shop != null)
                     {
                         shop.shopName = entity.shopName;
 
-                        string shopLogo = "";
+                        // Without a new base64 logo the stored logo is kept.
+                        string shopLogo = shop.shopLogo;
                         if (!string.IsNullOrEmpty(entity.shopLogo) && entity.shopLogo.Contains("base64"))
                         {
                             shopLogo = admin.page.ashx.common.upload.Base64ToImage("shop", entity.shopLogo);
@@ -183,6 +185,15 @@ namespace velroVik.Controllers
             }
 
             return resultInfo;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                db.Dispose();
+            }
+            base.Dispose(disposing);
         }
     }
 }

@@ -95,6 +95,8 @@ namespace velroVik.Filters
                         //Post请求
                         case "POST":
                             var stream = HttpContext.Current.Request.InputStream;
+                            // Parameter binding may have read the body already: read it from the start.
+                            stream.Position = 0;
                             string content = string.Empty;
                             StreamReader sr = new StreamReader(stream);
                             parameterStr = sr.ReadToEnd();
@@ -105,7 +107,11 @@ namespace velroVik.Filters
                             for (int i = 0; i < queryString.Count; i++)
                             {
                                 var key = queryString.Keys[i];
-                                requestDict.Add(key, queryString[key]);
+                                // A parameter without a name ("?a=1&b") has a null key, which is not signed.
+                                if (key != null)
+                                {
+                                    requestDict.Add(key, queryString[key]);
+                                }
                             }
 
                             IDictionary<string, string> sortedDict = new SortedDictionary<string, string>(requestDict);

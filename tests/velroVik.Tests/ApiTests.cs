@@ -75,7 +75,12 @@ namespace velroVik.Tests
             Assert.Equal(200, (int)edit["statusCode"]);
             Assert.Equal("Coffee", (string)app.Sql("select shopName from Shop_Shop where id = @p0", shopId));
             Assert.Equal("black", (string)app.Sql("select shopDetail from Shop_Shop where id = @p0", shopId));
-            Assert.NotEqual(logo, (string)app.Sql("select shopLogo from Shop_Shop where id = @p0", shopId));
+            string newLogo = (string)app.Sql("select shopLogo from Shop_Shop where id = @p0", shopId);
+            Assert.NotEqual(logo, newLogo);
+
+            // Without a new logo the stored one is kept.
+            Assert.Equal(200, (int)app.PostJson("api/Shop/EditShop", new { userId, shopId, shopName = "Tea again" })["statusCode"]);
+            Assert.Equal(newLogo, (string)app.Sql("select shopLogo from Shop_Shop where id = @p0", shopId));
         }
 
         [Fact]
@@ -84,6 +89,11 @@ namespace velroVik.Tests
             Assert.Equal(101, (int)app.PostJson("api/Shop/CreateShop", new { userId = 999999, shopName = "x" })["statusCode"]);
             Assert.Equal(101, (int)app.PostJson("api/Shop/EditShop", new { userId = 999999, shopId = 1, shopName = "x" })["statusCode"]);
             Assert.Equal(999, (int)app.PostJson("api/Shop/EditShop", new { userId = NewUser(), shopId = 999999, shopName = "x" })["statusCode"]);
+
+            // Another user's shop is not edited.
+            int shopId = (int)app.PostJson("api/Shop/CreateShop", new { userId = NewUser(), shopName = "Mine" })["body"];
+            Assert.Equal(999, (int)app.PostJson("api/Shop/EditShop", new { userId = NewUser(), shopId, shopName = "Taken" })["statusCode"]);
+            Assert.Equal("Mine", (string)app.Sql("select shopName from Shop_Shop where id = @p0", shopId));
         }
 
         [Fact]

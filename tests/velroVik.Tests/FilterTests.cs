@@ -51,10 +51,27 @@ namespace velroVik.Tests
             }
         }
 
+        /// <summary>A POST whose body the host hands to HttpRequest.InputStream.</summary>
+        private class PostRequest : System.Web.Hosting.SimpleWorkerRequest
+        {
+            private readonly byte[] body;
+            public PostRequest(string body) : base("/", Directory.GetCurrentDirectory(), "api/Shop/CreateShop", "", new StringWriter()) { this.body = Encoding.UTF8.GetBytes(body); }
+            public override string GetHttpVerbName() { return "POST"; }
+            public override byte[] GetPreloadedEntityBody() { return body; }
+            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+            public override string GetKnownRequestHeader(int index) { return index == HeaderContentLength ? body.Length.ToString() : index == HeaderContentType ? "application/json" : null; }
+        }
+
         /// <summary>Runs the filter; answers the statusCode it wrote, or 0 when the request passes.</summary>
-        private static int Run(ActionFilterAttribute filter, string method, string query, string staffId, string timeStamp, string nonce, string signature, string action = "CreateShop")
+        private static int Run(ActionFilterAttribute filter, string method, string query, string staffId, string timeStamp, string nonce, string signature, string action = "CreateShop", string body = null)
         {
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/api/Shop/" + action + "?" + query, query), new HttpResponse(new StringWriter()));
+            if (body != null)
+            {
+                // As Web API's parameter binding does before the filter runs: the body is read to its end.
+                HttpContext.Current = new HttpContext(new PostRequest(body));
+                new StreamReader(HttpContext.Current.Request.InputStream).ReadToEnd();
+            }
             var request = new HttpRequestMessage(new HttpMethod(method), "http://localhost/api/Shop/" + action + "?" + query);
             if (staffId != null) request.Headers.Add("staffid", staffId);
             if (timeStamp != null) request.Headers.Add("timestamp", timeStamp);
@@ -87,6 +104,18 @@ namespace velroVik.Tests
             string ts = Now();
             string sign = Md5(ts + "n1" + "7" + (signToken ?? token.ToString()) + "a1b2");
             Assert.Equal(0, Run(filter, "GET", "b=2&a=1", "7", ts, "n1", sign));
+        }
+
+        [Theory]
+        [InlineData(typeof(ApiSecurityFilter), null)]
+        [InlineData(typeof(ApiSecurityFilterPub), "")]
+        public void A_POST_signed_over_its_body_passes_after_binding_read_it(Type filterType, string signToken)
+        {
+            var filter = (ActionFilterAttribute)Activator.CreateInstance(filterType);
+            string ts = Now();
+            string body = "{\"userId\":7,\"shopName\":\"Tea\"}";
+            string sign = Md5(ts + "n1" + "7" + (signToken ?? token.ToString()) + body);
+            Assert.Equal(0, Run(filter, "POST", "", "7", ts, "n1", sign, body: body));
         }
 
         [Theory]

@@ -157,5 +157,14 @@ namespace quaveria.Controllers
             users.city = entity.city;
         }
         #endregion
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                db.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 }
