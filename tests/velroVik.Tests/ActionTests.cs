@@ -203,9 +203,11 @@ namespace velroVik.Tests
             int id = NewShop("se-" + u, 0);
             var browser = LoggedIn("admin/page/shop/shop_list.aspx");
 
-            var answer = Act(browser, "shop/shop.ashx", "act", "edit", "id", id.ToString(), "shopNO", "se2-" + u, "shopName", "Renamed " + u);
+            var answer = Act(browser, "shop/shop.ashx", "act", "edit", "id", id.ToString(), "shopNO", "se2-" + u, "shopName", "Renamed " + u, "balance", "999");
 
             Assert.Equal(200, (int)answer["statusCode"]);
+            // The balance changes only through recharges.
+            Assert.Equal(0m, Convert.ToDecimal(app.Sql("select balance from Shop_Shop where id = @p0", id)));
             Assert.Equal("se2-" + u, (string)app.Sql("select shopNO from Shop_Shop where id = @p0", id));
             Assert.Equal("Renamed " + u, (string)app.Sql("select shopName from Shop_Shop where id = @p0", id));
             Assert.Equal(1, Logs("shop_list.aspx", 40, "se2-" + u));
@@ -257,6 +259,7 @@ namespace velroVik.Tests
             var tooMuch = Act(browser, "shop/shop.ashx", "act", "fx", "shopId", id.ToString(), "amt", "101");
             Assert.Equal(1000, (int)tooMuch["statusCode"]);
             Assert.Equal("余额不足", (string)tooMuch["info"]);
+            Assert.Equal(1000, (int)Act(browser, "shop/shop.ashx", "act", "fx", "shopId", id.ToString(), "amt", "-5")["statusCode"]);
             Assert.Equal(100m, Convert.ToDecimal(app.Sql("select balance from Shop_Shop where id = @p0", id)));
             Assert.Equal(0, Count("select count(*) from Shop_InOutDetail where shopId = @p0", id));
         }
@@ -299,6 +302,7 @@ namespace velroVik.Tests
 
             Assert.Equal(1002, (int)Act(browser, "adType/adType.ashx", "act", "del", "id", used.ToString())["statusCode"]);
             Assert.Equal(1002, (int)Act(browser, "adType/adType.ashx", "act", "delRange", "data", free + "," + used)["statusCode"]);
+            Assert.Equal(1002, (int)Act(browser, "adType/adType.ashx", "act", "delRange", "data", free + ", " + used)["statusCode"]);
             Assert.Equal(2, Count("select count(*) from AD_Type where id in (@p0, @p1)", used, free));
         }
 
@@ -414,6 +418,7 @@ namespace velroVik.Tests
             Assert.Equal("pf-" + u, (string)app.Sql("select rpName from Sys_RechargePlan where id = @p0", free));
             Assert.Equal(1003, (int)Act(browser, "rechargePlan/rechargePlan.ashx", "act", "del", "id", used.ToString())["statusCode"]);
             Assert.Equal(1003, (int)Act(browser, "rechargePlan/rechargePlan.ashx", "act", "delRange", "data", free + "," + used)["statusCode"]);
+            Assert.Equal(1003, (int)Act(browser, "rechargePlan/rechargePlan.ashx", "act", "delRange", "data", free + ", " + used)["statusCode"]);
             Assert.Equal(2, Count("select count(*) from Sys_RechargePlan where id in (@p0, @p1)", used, free));
         }
 
@@ -477,7 +482,7 @@ namespace velroVik.Tests
         #region 6 withdrawals
 
         [Fact]
-        public void Withdrawal_pass_sets_Passed_and_asks_WeChat_Pay_for_the_transfer()
+        public void Withdrawal_pass_asks_WeChat_Pay_for_the_transfer_and_keeps_the_request_applying_when_it_is_not_paid()
         {
             string u = U();
             int userId = NewUser("w-" + u);
@@ -485,14 +490,31 @@ namespace velroVik.Tests
             var browser = LoggedIn("admin/page/with/with_list.aspx");
             int logs = LogsWithoutValue("with_list.aspx", 60);
 
-            string text = AppFixture.PostForm(browser, "admin/page/ashx/with/with.ashx", "act", "pass", "id", id.ToString());
+            var answer = JObject.Parse(AppFixture.PostForm(browser, "admin/page/ashx/with/with.ashx", "act", "pass", "id", id.ToString()));
 
-            // The stand-in answers the transfer unpaid (not enough balance); the handler writes that before its result.
-            Assert.StartsWith("余额不足", text);
-            Assert.Equal(200, (int)Answer(text)["statusCode"]);
-            Assert.Equal(20, Count("select state from User_With where id = @p0", id));
-            Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), (string)app.Sql("select passDateTime from User_With where id = @p0", id));
+            // The stand-in answers the transfer unpaid (not enough balance).
+            Assert.Equal(1010, (int)answer["statusCode"]);
+            Assert.Equal("余额不足", (string)answer["info"]);
+            Assert.Equal(10, Count("select state from User_With where id = @p0", id));
+            Assert.Equal(DBNull.Value, app.Sql("select passDateTime from User_With where id = @p0", id));
             Assert.Equal(logs + 1, LogsWithoutValue("with_list.aspx", 60));
+        }
+
+        [Fact]
+        public void Withdrawal_pass_and_reject_refuse_a_request_already_passed_or_rejected()
+        {
+            string u = U();
+            int userId = NewUser("w-" + u);
+            int passed = Insert("insert into User_With (userId, amount, state, passDateTime, insDateTime) values (@p0, 7, 20, '2024-01-05 10:00:00', '2024-01-04 10:00:00')", userId);
+            int rejected = Insert("insert into User_With (userId, amount, state, insDateTime) values (@p0, 3, 30, '2024-01-04 10:00:00')", userId);
+            var browser = LoggedIn("admin/page/with/with_list.aspx");
+
+            Assert.Equal(1014, (int)Act(browser, "with/with.ashx", "act", "pass", "id", passed.ToString())["statusCode"]);
+            Assert.Equal("2024-01-05 10:00:00", (string)app.Sql("select passDateTime from User_With where id = @p0", passed));
+            Assert.Equal(1009, (int)Act(browser, "with/with.ashx", "act", "reject", "id", rejected.ToString())["statusCode"]);
+            Assert.Equal(1009, (int)Act(browser, "with/with.ashx", "act", "reject", "id", passed.ToString())["statusCode"]);
+            Assert.Equal(20, Count("select state from User_With where id = @p0", passed));
+            Assert.Equal(0, Count("select count(*) from User_InOutDetail where userId = @p0", userId));
         }
 
         [Fact]
@@ -747,6 +769,22 @@ namespace velroVik.Tests
             Assert.False(Directory.Exists(Path.Combine(app.WebRoot, "upload", dic)));
         }
 
+        [Theory]
+        [InlineData("upload")]
+        [InlineData("uploadm")]
+        [InlineData("uploadFile")]
+        [InlineData("uploadVideo")]
+        public void Upload_refuses_a_file_the_server_would_run(string act)
+        {
+            string dic = "t" + U();
+            var browser = LoggedIn("admin/page/ad/ad_edit.aspx?paramsPPP=");
+
+            string answer = Upload(browser, act, dic, System.Text.Encoding.UTF8.GetBytes("hello"), "page.aspx", "&maxWidth=4");
+
+            Assert.Equal("error", (string)JObject.Parse(answer)["result"]);
+            Assert.Empty(Directory.GetFiles(Path.Combine(app.WebRoot, "upload", dic)));
+        }
+
         #endregion
 
         #region refusals without the button
@@ -769,6 +807,23 @@ namespace velroVik.Tests
             yield return new object[] { "admin/admin_list.aspx", "admin/admin.ashx", new[] { "act", "edit", "id", "1", "adminName", "x" }, 401 };
             yield return new object[] { "admin/admin_list.aspx", "admin/admin.ashx", new[] { "act", "del", "id", "1" }, 401 };
             yield return new object[] { "admin/admin_list.aspx", "admin/admin.ashx", new[] { "act", "delRange", "data", "1" }, 401 };
+        }
+
+        [Fact]
+        public void Ad_list_needs_the_search_button_and_ad_audit_the_audit_button_itself()
+        {
+            string u = U();
+            int id = NewAd(NewAdType("tr-" + u), "ad-" + u);
+            var noSearch = LoggedIn("admin/page/ad/ad_list.aspx", NewAdminWithButtons("20"), "pw");
+            var list = Act(noSearch, "ad/ad.ashx", "act", "getList", "pageNumber", "1", "pageSize", "10", "shopName", "", "shopNO", "", "start", "", "end", "");
+            Assert.Equal(1004, (int)list["statusCode"]);
+            Assert.Null(list["rows"]);
+
+            // 160 is not the audit button 60.
+            var browser = LoggedIn("admin/page/ad/ad_list.aspx", NewAdminWithButtons("10,160"), "pw");
+            Assert.Equal(1004, (int)Act(browser, "ad/ad.ashx", "act", "pass", "id", id.ToString())["statusCode"]);
+            Assert.Equal(1004, (int)Act(browser, "ad/ad.ashx", "act", "reject", "id", id.ToString())["statusCode"]);
+            Assert.Equal(10, Count("select state from Shop_AD where id = @p0", id));
         }
 
         [Theory]

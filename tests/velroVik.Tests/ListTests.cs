@@ -313,6 +313,11 @@ namespace velroVik.Tests
             Assert.Equal(1, (int)list["total"]);
             Assert.Equal("ha" + k, (string)list["rows"][0]["nickName"]);
             Assert.Equal(20, (int)list["rows"][0]["shareType"]);
+
+            // A request without the end date has no upper bound.
+            var noEnd = JObject.Parse(AppFixture.PostForm(Admin(), "admin/page/ashx/share/share.ashx", "act", "getList", "pageNumber", "1", "pageSize", "10",
+                "userId", "", "nickName", "", "lNickName", "hl2" + k, "shareType", "0", "start", ""));
+            Assert.Equal(1, (int)noEnd["total"]);
         }
 
         [Fact]

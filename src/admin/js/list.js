@@ -68,8 +68,9 @@ var list = (function () {
             } catch (e) {
                 res = null;
             }
-            if (status !== 200 || !res) {
-                document.getElementById('pager').innerHTML = '<span class="err">数据加载失败</span>';
+            // 无权限或出错时处理程序回复 {statusCode, info}，没有 rows
+            if (status !== 200 || !res || !res.rows) {
+                document.getElementById('pager').innerHTML = '<span class="err">' + text(res && res.info ? res.info : '数据加载失败') + '</span>';
                 return;
             }
             rows = res.rows || [];

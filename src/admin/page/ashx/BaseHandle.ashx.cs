@@ -1,7 +1,9 @@
+using Common.API;
 using Common.Define;
 using static Common.Define.Configure;
 using Model;
 using Model.Models.SessionModel;
+using Newtonsoft.Json;
 using System;
 using System.Linq;
 using System.Web;
@@ -43,7 +45,7 @@ namespace velroVik.admin.page.ashx
                 sessionModel = db.Database.SqlQuery<SessionModel>(strSql).FirstOrDefault();
 
                 operLog = new Sys_OperLog();
-                operLog.operatorId = sessionModel.id;
+                operLog.operatorId = id;
 
             }
             else
@@ -59,16 +61,18 @@ namespace velroVik.admin.page.ashx
             {
                 var menu = db.Sys_Menu.Where(m => m.menuUrl == menuUrl).FirstOrDefault();
                 string menuSn = menu == null ? "" : menu.menuSn;
-                permission = db.Sys_Permission.Where(p => p.roleId == sessionModel.roleId && p.menuSn == menuSn).FirstOrDefault();
+                permission = sessionModel == null ? null : db.Sys_Permission.Where(p => p.roleId == sessionModel.roleId && p.menuSn == menuSn).FirstOrDefault();
                 if (permission != null)
                 {
-                    if (!permission.buttonIds.Contains(((int)OperatorType.Search).ToString()))
+                    if (!permission.buttonIds.Split(',').Contains(((int)OperatorType.Search).ToString()))
                     {
+                        RefuseList();
                         return;
                     }
                 }
                 else
                 {
+                    RefuseList();
                     return;
                 }
             }
@@ -82,6 +86,18 @@ namespace velroVik.admin.page.ashx
                 }
                 every = every == "" ? "" : every.Substring(0, every.Length - 1);
                 permission.buttonIds = every;
+            }
+        }
+        /// <summary>
+        /// 没有查询权限：列表请求（getList）只回复没有操作权限并结束，不返回数据；其余请求各自验证按钮权限
+        /// </summary>
+        private void RefuseList()
+        {
+            HttpContext context = HttpContext.Current;
+            if (context.Request.Params["act"] == "getList")
+            {
+                context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.NotAuthority, info = StatusCodeEnum.NotAuthority.GetEnumText() }));
+                context.Response.End();
             }
         }
         /// <summary>

@@ -73,7 +73,7 @@ namespace velroVik.admin.page.role
                     Sys_Role role = null;
                     if (editId == 0)
                     {
-                        if (_flag_Add_Edit_Btn == false || permission.buttonIds.Contains(((int)buttonEnum.Add).ToString()))
+                        if (_flag_Add_Edit_Btn == false || (permission != null && permission.buttonIds.Split(',').Contains(((int)buttonEnum.Add).ToString())))
                         {
                             if (dbOper == null)
                             {
@@ -109,7 +109,7 @@ namespace velroVik.admin.page.role
                     //编辑
                     else
                     {
-                        if (_flag_Add_Edit_Btn == false || permission.buttonIds.Contains(((int)buttonEnum.Update).ToString()))
+                        if (_flag_Add_Edit_Btn == false || (permission != null && permission.buttonIds.Split(',').Contains(((int)buttonEnum.Update).ToString())))
                         {
                             role = baseDao.GetById(editId);
                             // 判断权限是否已存在
@@ -141,9 +141,12 @@ namespace velroVik.admin.page.role
                             success = false;
                         }
                     }
-                    // Complete runs on every branch without an exception, including failed saves
-                    // and refusals; only an exception rolls the work back.
-                    scope.Complete();
+                    // Only a whole save completes: a failed insert, a refusal or an exception rolls
+                    // the role and its permissions back.
+                    if (success)
+                    {
+                        scope.Complete();
+                    }
                 }
                 // Refused, duplicate and failed saves clear success, so the page stays and shows its
                 // alert.

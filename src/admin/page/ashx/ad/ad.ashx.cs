@@ -76,13 +76,13 @@ namespace velroVik.admin.page.ashx.ad
                         {
                             where += " and ad.state = " + state;
                         }
-                        // A missing start or end is null, which is not "", so the date filter is
-                        // still added; both are meant to be sent, even empty.
+                        // A missing start is null, which is not "", so its filter is still added
+                        // with an empty bound; a missing or empty end adds no upper bound.
                         if (start != "")
                         {
                             where += " and ad.insDateTime >= @start";
                         }
-                        if (end != "")
+                        if (!string.IsNullOrEmpty(end))
                         {
                             where += " and ad.insDateTime <= @end";
                         }
@@ -99,7 +99,7 @@ namespace velroVik.admin.page.ashx.ad
                         sql += " inner join Shop_Shop s on ad.shopId = s.id ";
                         sql += " inner join AD_Type t on ad.adTypeId = t.id ";
                         sql += " where " + where;
-                        sql += ")A where rownumber > " + pageSize * (pageNumber - 1);
+                        sql += ")A where rownumber > " + pageSize * (pageNumber - 1) + " order by rownumber";
                         // BuildParameters makes new SqlParameter objects on every call; a
                         // SqlParameter cannot be used by two commands, so page and count each get
                         // their own set.
@@ -109,11 +109,12 @@ namespace velroVik.admin.page.ashx.ad
                         int totalCount = db.Database.SqlQuery<int>(selnum, BuildParameters(shopName, shopNO, start, end)).FirstOrDefault();
                         string result = JsonConvert.SerializeObject(datalist);
                         context.Response.Write("{\"total\":" + totalCount + ",\"rows\":" + result + "}");
-                        operLog = SetLog.SetOperLog<Model.Shop_AD>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "广告列表", (int)Configure.ButtonId.广告列表, null);
+                        operLog = SetLog.SetOperLog<Model.Shop_AD>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "广告列表", (int)Configure.ButtonId.广告列表, null);
                     }
                     catch (Exception ex)
                     {
                         LogHelper.ErrorLog(GetType(), ex);
+                        context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.Error, info = StatusCodeEnum.Error.GetEnumText() }));
                     }
                     #endregion
                     break;
@@ -124,7 +125,7 @@ namespace velroVik.admin.page.ashx.ad
                     string info = StatusCodeEnum.OK.GetEnumText();
                     try
                     {
-                        if (!isCheck || permission.buttonIds.Contains(((int)Configure.ButtonId.查看审核广告).ToString()))
+                        if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.查看审核广告).ToString())))
                         {
                             var id = Convert.ToInt32(context.Request.Form["id"]);//广告Id
                             var isSuccess = true;
@@ -142,7 +143,7 @@ namespace velroVik.admin.page.ashx.ad
                             }
                             // The log entry is typed as Sys_Admin and records no ad data, only the
                             // page and button.
-                            operLog = SetLog.SetOperLog<Model.Sys_Admin>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "广告列表", (int)Configure.ButtonId.查看审核广告, null);
+                            operLog = SetLog.SetOperLog<Model.Sys_Admin>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "广告列表", (int)Configure.ButtonId.查看审核广告, null);
                         }
                         else
                         {
@@ -169,7 +170,7 @@ namespace velroVik.admin.page.ashx.ad
                     info = StatusCodeEnum.OK.GetEnumText();
                     try
                     {
-                        if (!isCheck || permission.buttonIds.Contains(((int)Configure.ButtonId.查看审核广告).ToString()))
+                        if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.查看审核广告).ToString())))
                         {
                             var id = Convert.ToInt32(context.Request.Form["id"]);//广告Id
                             var isSuccess = true;
@@ -182,7 +183,7 @@ namespace velroVik.admin.page.ashx.ad
                                 statusCode = (int)StatusCodeEnum.UpdateError;
                                 info = StatusCodeEnum.UpdateError.GetEnumText();
                             }
-                            operLog = SetLog.SetOperLog<Model.Sys_Admin>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "广告列表", (int)Configure.ButtonId.查看审核广告, null);
+                            operLog = SetLog.SetOperLog<Model.Sys_Admin>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "广告列表", (int)Configure.ButtonId.查看审核广告, null);
                         }
                         else
                         {

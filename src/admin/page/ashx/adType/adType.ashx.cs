@@ -73,7 +73,7 @@ namespace velroVik.admin.page.ashx.adType
                         // Rows are numbered from 1, so page N keeps rownumber greater than
                         // pageSize*(N-1), and TOP takes pageSize of them. Example: pageSize 10,
                         // pageNumber 3 keeps rows 21 to 30.
-                        sql += ")A where rownumber > " + pageSize * (pageNumber - 1);
+                        sql += ")A where rownumber > " + pageSize * (pageNumber - 1) + " order by rownumber";
                         // The @typeName parameter is always passed, even when the where clause
                         // does not use it; the value is wrapped in % for a contains-match.
                         List<Model.AD_Type> datalist = db.Database.SqlQuery<Model.AD_Type>(sql, new SqlParameter("@typeName", "%" + typeName + "%")).ToList();
@@ -87,15 +87,15 @@ namespace velroVik.admin.page.ashx.adType
                         // reads.
                         context.Response.Write("{\"total\":" + totalCount + ",\"rows\":" + result + "}");
                         // The log entry takes the calling page's file name from the Referer,
-                        // dropping the path and query string; a request with no Referer throws
-                        // here and lands in the catch.
-                        operLog = SetLog.SetOperLog<Model.AD_Type>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "分类列表", (int)Configure.ButtonId.广告类型列表, null);
+                        // dropping the path and query string; a request with no Referer logs an
+                        // empty page name.
+                        operLog = SetLog.SetOperLog<Model.AD_Type>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "分类列表", (int)Configure.ButtonId.广告类型列表, null);
                     }
                     catch (Exception ex)
                     {
-                        // On failure nothing is written to the response, so the caller gets an
-                        // empty body instead of JSON.
+                        // On failure the client gets an error result instead of a list.
                         LogHelper.ErrorLog(GetType(), ex);
+                        context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.Error, info = StatusCodeEnum.Error.GetEnumText() }));
                     }
                     #endregion
                     break;
@@ -108,7 +108,7 @@ namespace velroVik.admin.page.ashx.adType
                     {
                         // With isCheck false the button check is skipped; otherwise the user's
                         // button list must hold the delete button id as a string.
-                        if (!isCheck || permission.buttonIds.Contains(((int)Configure.ButtonId.分类删除).ToString()))
+                        if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.分类删除).ToString())))
                         {
                             var id = Convert.ToInt32(context.Request.Form["id"]);//分类Id
                             // A category still used by any Shop_AD row is not deleted, and the
@@ -120,7 +120,7 @@ namespace velroVik.admin.page.ashx.adType
                                 // into the log.
                                 var olddata = dao.GetById(id);
                                 dao.Delete(olddata);
-                                operLog = SetLog.SetOperLog(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "分类列表", (int)Configure.ButtonId.分类删除, olddata);
+                                operLog = SetLog.SetOperLog(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "分类列表", (int)Configure.ButtonId.分类删除, olddata);
                             }
                             else
                             {
@@ -154,7 +154,7 @@ namespace velroVik.admin.page.ashx.adType
                     info = StatusCodeEnum.OK.GetEnumText();
                     try
                     {
-                        if (!isCheck || permission.buttonIds.Contains(((int)Configure.ButtonId.分类删除).ToString()))
+                        if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.分类删除).ToString())))
                         {
                             var data = context.Request.Form["data"]; //选中列的Id串（以逗号分隔）
                             // The data field holds comma-separated ids; an empty string returns OK
@@ -163,7 +163,9 @@ namespace velroVik.admin.page.ashx.adType
                             if (data != "")
                             {
                                 // One shop ad using any selected id blocks the whole batch, so no
-                                // partial delete happens.
+                                // partial delete happens; the ids are compared as parsed, so "1, 2"
+                                // or "02" match too.
+                                ids = ids.Select(x => int.Parse(x).ToString()).ToArray();
                                 var shopadinfo = db.Shop_AD.FirstOrDefault(b => ids.Contains(b.adTypeId.ToString()));
                                 if (shopadinfo == null)
                                 {
@@ -177,7 +179,7 @@ namespace velroVik.admin.page.ashx.adType
                                     // what was removed.
                                     List<Model.AD_Type> datalist = db.Database.SqlQuery<Model.AD_Type>(sql1).ToList();
                                     var isSuccess = dao.DeleteRange(idList);
-                                    operLog = SetLog.SetOperLog(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "分类列表", (int)Configure.ButtonId.批量删除, null, null, datalist);
+                                    operLog = SetLog.SetOperLog(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "分类列表", (int)Configure.ButtonId.批量删除, null, null, datalist);
                                 }
                                 else
                                 {
@@ -212,7 +214,7 @@ namespace velroVik.admin.page.ashx.adType
                     info = StatusCodeEnum.OK.GetEnumText();
                     try
                     {
-                        if (!isCheck || permission.buttonIds.Contains(((int)Configure.ButtonId.分类编辑).ToString()))
+                        if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.分类编辑).ToString())))
                         {
                             var id = Convert.ToInt32(context.Request.Form["id"]);//递增 
                             var typeName = context.Request.Form["typeName"].Trim();//分类名称
@@ -256,11 +258,13 @@ namespace velroVik.admin.page.ashx.adType
                                         }
                                     }
                                 }
+                                // The name is stored as checked, trimmed.
+                                olddata.typeName = typeName;
                                 // The clone was taken before the form values went in, so the log
                                 // holds both the old and the new state.
                                 var isSuccess = dao.Update(olddata);
 
-                                operLog = SetLog.SetOperLog(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "分类列表页面", (int)Configure.ButtonId.分类编辑, olddata, cloneadType);
+                                operLog = SetLog.SetOperLog(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "分类列表页面", (int)Configure.ButtonId.分类编辑, olddata, cloneadType);
                             }
                             else
                             {

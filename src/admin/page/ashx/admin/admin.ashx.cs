@@ -63,7 +63,7 @@ namespace velroVik.admin.page.ashx.admin
                            + " ) AS rownumber,a.*,r.roleName";
                     sql = sql + " from [Sys_Admin] a inner join Sys_Role r on r.id=a.roleId ";
                     sql = sql + " where " + where;
-                    sql = sql + ")A where rownumber > " + pageSize * (pageNumber - 1);
+                    sql = sql + ")A where rownumber > " + pageSize * (pageNumber - 1) + " order by rownumber";
 
                     var list = db.Database.SqlQuery<AdminResult>(sql, new SqlParameter("@adminName", "%" + adminName + "%")).ToList();
 
@@ -75,12 +75,13 @@ namespace velroVik.admin.page.ashx.admin
 
                     context.Response.Write("{\"total\":" + count + ",\"rows\":" + strData + "}");
 
-                    SetLog.SetOperLog(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "客户列表页面", (int)OperatorType.Search, null);
+                    SetLog.SetOperLog(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "客户列表页面", (int)OperatorType.Search, null);
                 }
                 catch (Exception ex)
                 {
                     //发生错误
                     LogHelper.ErrorLog(GetType(), ex);
+                    context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.InternalServerError, info = StatusCodeEnum.InternalServerError.GetEnumText() }));
                 }
             }
             if (act == "del")
@@ -90,7 +91,7 @@ namespace velroVik.admin.page.ashx.admin
                 string msg = StatusCodeEnum.OK.GetEnumText();
                 try
                 {
-                    if (!ax || permission.buttonIds.Contains(((int)OperatorType.Delete).ToString()))
+                    if (!ax || (permission != null && permission.buttonIds.Split(',').Contains(((int)OperatorType.Delete).ToString())))
                     {
                         int id = Convert.ToInt32(context.Request.Form["id"]);
 
@@ -98,7 +99,7 @@ namespace velroVik.admin.page.ashx.admin
 
                         dao.Delete(oldEntity);
 
-                        SetLog.SetOperLog(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "管理员列表页面", (int)OperatorType.Delete, oldEntity);
+                        SetLog.SetOperLog(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "管理员列表页面", (int)OperatorType.Delete, oldEntity);
                     }
                     else
                     {
@@ -127,7 +128,7 @@ namespace velroVik.admin.page.ashx.admin
                 string msg = StatusCodeEnum.OK.GetEnumText();
                 try
                 {
-                    if (!ax || permission.buttonIds.Contains(((int)OperatorType.DeleteAll).ToString()))
+                    if (!ax || (permission != null && permission.buttonIds.Split(',').Contains(((int)OperatorType.DeleteAll).ToString())))
                     {
                         string data = context.Request.Form["data"];
                         data = string.Join(",", data.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(i => Convert.ToInt32(i.Trim())));
@@ -138,7 +139,7 @@ namespace velroVik.admin.page.ashx.admin
 
                             var result = dao.DeleteRange(data);
 
-                            SetLog.SetOperLog(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "管理员列表页面", (int)OperatorType.DeleteAll, null, null, oldList);
+                            SetLog.SetOperLog(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "管理员列表页面", (int)OperatorType.DeleteAll, null, null, oldList);
                         }
                     }
                     else
@@ -168,7 +169,7 @@ namespace velroVik.admin.page.ashx.admin
                 string msg = StatusCodeEnum.OK.GetEnumText();
                 try
                 {
-                    if (!ax || permission.buttonIds.Contains(((int)OperatorType.Edit).ToString()))
+                    if (!ax || (permission != null && permission.buttonIds.Split(',').Contains(((int)OperatorType.Edit).ToString())))
                     {                        
                         int id = Convert.ToInt32(context.Request.Form["id"].Trim());
 
@@ -203,7 +204,7 @@ namespace velroVik.admin.page.ashx.admin
                                 }
                             }
                             dao.Update(entity);
-                            SetLog.SetOperLog(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "管理员列表页面", (int)OperatorType.Edit, entity, oldEntity);
+                            SetLog.SetOperLog(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "管理员列表页面", (int)OperatorType.Edit, entity, oldEntity);
                         }
                         else
                         {

@@ -62,6 +62,23 @@ namespace velroVik.admin.page.ashx.common
         }
 
         /// <summary>
+        /// 允许上传的扩展名：图片、视频、文档与压缩包；服务器可执行的扩展名（如 .aspx）不在其中
+        /// </summary>
+        private static readonly string[] PicExts = { ".jpg", ".jpeg", ".png", ".gif", ".bmp" };
+        private static readonly string[] VideoExts = { ".mp4", ".mov", ".m4v", ".3gp", ".avi", ".wmv", ".flv", ".mkv", ".webm" };
+        private static readonly string[] FileExts = { ".txt", ".pdf", ".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx", ".csv", ".zip", ".rar", ".7z" };
+
+        /// <summary>
+        /// 上传文件的扩展名，不在允许之列时抛出异常
+        /// </summary>
+        private static string GetUploadExt(string fileName, string[] allowed)
+        {
+            string ext = Path.GetExtension(fileName);
+            if (Array.IndexOf(allowed, ext.ToLowerInvariant()) < 0) throw new ArgumentException("ext");
+            return ext;
+        }
+
+        /// <summary>
         /// 保存文件
         /// </summary>
         private void SaveFile(string dic)
@@ -72,7 +89,7 @@ namespace velroVik.admin.page.ashx.common
                 string newFileName = string.Empty;
                 HttpFileCollection uploadFiles = HttpContext.Current.Request.Files;
                 if (!Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
-                string ext = Path.GetExtension(uploadFiles[0].FileName);
+                string ext = GetUploadExt(uploadFiles[0].FileName, FileExts);
                 newFileName = System.Guid.NewGuid().ToString().Replace("-", "") + ext;
                 string filePath = dirPath + newFileName;
                 uploadFiles[0].SaveAs(filePath);
@@ -98,7 +115,7 @@ namespace velroVik.admin.page.ashx.common
                 string newFileName = string.Empty;
                 HttpFileCollection uploadFiles = HttpContext.Current.Request.Files;
                 if (!Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
-                string ext = Path.GetExtension(uploadFiles[0].FileName);
+                string ext = GetUploadExt(uploadFiles[0].FileName, VideoExts);
                 newFileName = System.Guid.NewGuid().ToString().Replace("-", "") + ext;
                 string filePath = dirPath + newFileName;
                 uploadFiles[0].SaveAs(filePath);
@@ -123,7 +140,7 @@ namespace velroVik.admin.page.ashx.common
                 string newFileName = string.Empty;
                 HttpFileCollection uploadFiles = HttpContext.Current.Request.Files;
                 if (!Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
-                string ext = Path.GetExtension(uploadFiles[0].FileName);
+                string ext = GetUploadExt(uploadFiles[0].FileName, PicExts);
                 newFileName = System.Guid.NewGuid().ToString().Replace("-", "") + ext;
                 string filePath = dirPath + newFileName;
                 uploadFiles[0].SaveAs(filePath);
@@ -149,7 +166,7 @@ namespace velroVik.admin.page.ashx.common
                 string newFileName = string.Empty;
                 HttpFileCollection uploadFiles = HttpContext.Current.Request.Files;
                 if (!Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
-                string ext = Path.GetExtension(uploadFiles[0].FileName);
+                string ext = GetUploadExt(uploadFiles[0].FileName, PicExts);
                 newFileName = System.Guid.NewGuid().ToString().Replace("-", "") + ext;
                 string filePath = dirPath + newFileName;
                 uploadFiles[0].SaveAs(filePath);
@@ -157,7 +174,9 @@ namespace velroVik.admin.page.ashx.common
                 System.Drawing.Image image = System.Drawing.Image.FromFile(filePath);
                 int iHeight = Convert.ToInt32((double)image.Height / (double)image.Width * maxWidth);
                 System.Drawing.Bitmap bmpOut = SizeImageWithOldPercent(image, maxWidth, iHeight);
-                bmpOut.Save(dirPath + "m" + newFileName, System.Drawing.Imaging.ImageFormat.Gif);
+                bmpOut.Save(dirPath + "m" + newFileName, image.RawFormat);
+                image.Dispose();
+                bmpOut.Dispose();
                 string result = "{\"jsonrpc\" : \"2.0\", \"result\" : \"success\", \"id\" : \"m" + newFileName + "\"}";
                 HttpContext.Current.Response.Write(result);
             }
@@ -212,10 +231,18 @@ namespace velroVik.admin.page.ashx.common
                         case "png":
                             imageFormat = System.Drawing.Imaging.ImageFormat.Png;
                             break;
+                        case "gif":
+                            imageFormat = System.Drawing.Imaging.ImageFormat.Gif;
+                            break;
+                        case "bmp":
+                            imageFormat = System.Drawing.Imaging.ImageFormat.Bmp;
+                            break;
                         default:
                             break;
                     }
                     bmp.Save(physicalDir + newFileName, imageFormat);//保存图片
+                    bmp.Dispose();
+                    img.Dispose();
                     ms.Close();
                     string url = dirPath;
                     return url.Split('~')[1] + newFileName;
@@ -229,8 +256,9 @@ namespace velroVik.admin.page.ashx.common
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Common.Define.LogHelper.ErrorLog(typeof(upload), ex);
                 return null;
             }
         }
@@ -302,6 +330,8 @@ namespace velroVik.admin.page.ashx.common
                     draw.DrawImage(bmp, 0, 0);
                     draw.Dispose();
                     attmCompress.Save(physicalDir + newFileName, System.Drawing.Imaging.ImageFormat.Jpeg);//保存图片
+                    attmCompress.Dispose();
+                    bmp.Dispose();
                     ms.Close();
                     string url = dirPath;
                     return url.Split('~')[1] + newFileName;
@@ -315,8 +345,9 @@ namespace velroVik.admin.page.ashx.common
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Common.Define.LogHelper.ErrorLog(typeof(upload), ex);
                 return null;
             }
         }
@@ -415,7 +446,7 @@ namespace velroVik.admin.page.ashx.common
                 {
                     startX = Math.Abs(int.Parse(Math.Round(((double)srcImage.Width - (double)popwidth) / 2).ToString()));
                 }
-                else if (popheight == srcImage.Height)
+                else if (popheight != srcImage.Height)
                 {
                     startY = Math.Abs(int.Parse(Math.Round(((double)srcImage.Height - (double)popheight) / 2).ToString()));
                 }
@@ -427,6 +458,7 @@ namespace velroVik.admin.page.ashx.common
                 gs.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.Default;
                 gs.DrawImage(pdat, new System.Drawing.Rectangle(0, 0, iWidth, iHeight), new System.Drawing.Rectangle(0, 0, pdat.Width, pdat.Height), GraphicsUnit.Pixel);
                 gs.Dispose();
+                pdat.Dispose();
                 return scaleImg;
             }
             catch (Exception)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Security;
+using Common.API;
 using Common.Define;
 using System.Web.SessionState;
 using Model;
@@ -64,7 +65,7 @@ namespace velroVik.admin.page.ashx.fans
                         where += " and f.insDateTime >= @start";
                         paras.Add(new SqlParameter("@start", start ?? ""));
                     }
-                    if (end != "")
+                    if (!string.IsNullOrEmpty(end))
                     {
                         where += " and f.insDateTime <= @end";
                         paras.Add(new SqlParameter("@end", end + " 23:59:59"));
@@ -79,7 +80,7 @@ namespace velroVik.admin.page.ashx.fans
                     sql += " inner join User_Users u on f.userId = u.id ";
                     sql += " inner join Shop_Shop s on f.shopId = s.id ";
                     sql += " where " + where;
-                    sql += ")A where rownumber > " + (pageSize * (pageNumber - 1));
+                    sql += ")A where rownumber > " + (pageSize * (pageNumber - 1)) + " order by rownumber";
 
 
                     var list = db.Database.SqlQuery<FansResult>(sql, paras.ToArray()).ToList();
@@ -92,11 +93,12 @@ namespace velroVik.admin.page.ashx.fans
                     context.Response.Write("{\"total\":" + total + ",\"rows\":" + jsonstr + "}");
 
                     //记录日志
-                    SetLog.SetOperLog(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "粉丝列表", (int)OperType.get, null, null, null);//日志
+                    SetLog.SetOperLog(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "粉丝列表", (int)OperType.get, null, null, null);//日志
                 }
                 catch (Exception ex)
                 {
                     LogHelper.ErrorLog(GetType(), ex);
+                    context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.Error, info = StatusCodeEnum.Error.GetEnumText() }));
                 }
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
+using Common.API;
 using Common.Define;
 using Model;
 using Newtonsoft.Json;
@@ -60,7 +61,7 @@ namespace velroVik.admin.page.ashx.footPrint
                         where += " and r.insDateTime >= @start";
                         paras.Add(new SqlParameter("@start", start ?? ""));
                     }
-                    if (end != "")
+                    if (!string.IsNullOrEmpty(end))
                     {
                         where += " and r.insDateTime <= @end";
                         paras.Add(new SqlParameter("@end", end + " 23:59:59"));
@@ -76,7 +77,7 @@ namespace velroVik.admin.page.ashx.footPrint
                     sql += " inner join Shop_Shop s on r.shopId = s.id ";
                     sql += " inner join Shop_AD a on r.adId = a.id ";
                     sql += " where " + where;
-                    sql += ")A where rownumber > " + (pageSize * (pageNumber - 1));
+                    sql += ")A where rownumber > " + (pageSize * (pageNumber - 1)) + " order by rownumber";
 
 
                     var list = db.Database.SqlQuery<FootPrintResult>(sql, paras.ToArray()).ToList();
@@ -89,11 +90,12 @@ namespace velroVik.admin.page.ashx.footPrint
                     context.Response.Write("{\"total\":" + total + ",\"rows\":" + jsonstr + "}");
 
                     //记录日志
-                    SetLog.SetOperLog(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "足迹列表页面", (int)OperType.get, null, null, null);//日志
+                    SetLog.SetOperLog(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "足迹列表页面", (int)OperType.get, null, null, null);//日志
                 }
                 catch (Exception ex)
                 {
                     LogHelper.ErrorLog(GetType(), ex);
+                    context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.Error, info = StatusCodeEnum.Error.GetEnumText() }));
                 }
             }
         }

@@ -60,8 +60,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
                     }
 
                     // Throws when rpName is absent from the request, since Trim is called on the
-                    // raw value; the catch below then only logs, and nothing is written to the
-                    // response.
+                    // raw value; the catch below then answers an error result.
                     string rpName = context.Request.Params["rpName"].Trim();
                     // A missing or empty isView, or a value of 0, means no visibility filter.
                     int isView = string.IsNullOrEmpty(context.Request.Params["isView"]) ? 0 : Convert.ToInt32(context.Request.Params["isView"]);
@@ -85,7 +84,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
                     sql += " where " + where + "";
                     // Paging is one-based: with pageSize 20 and pageNumber 3, rows 41 to 60 are
                     // returned (rownumber > 40, TOP 20).
-                    sql += ")A where rownumber > " + pageSize * (pageIndex - 1);
+                    sql += ")A where rownumber > " + pageSize * (pageIndex - 1) + " order by rownumber";
                     // The @rpName parameter is always passed, even when the where clause does not
                     // use it; the value is wrapped in % for a contains match.
                     List<Sys_RechargePlan> list = db.Database.SqlQuery<Sys_RechargePlan>(sql, new SqlParameter("@rpName", "%" + rpName + "%")).ToList();
@@ -99,12 +98,13 @@ namespace velroVik.admin.page.ashx.rechargePlan
                     context.Response.Write("{\"total\":" + total + ",\"rows\":" + lists + "}");
                     // The log page name is the last path segment of the referrer with its query
                     // string removed, e.g. ".../rechargePlan_list.aspx?x=1" gives
-                    // "rechargePlan_list.aspx"; a request without a referrer throws here.
-                    SetLog.SetOperLog<Sys_RechargePlan>(this.operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "充值方案列表", (int)StatusLogEnum.List);
+                    // "rechargePlan_list.aspx"; a request without a referrer logs an empty name.
+                    SetLog.SetOperLog<Sys_RechargePlan>(this.operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "充值方案列表", (int)StatusLogEnum.List);
                 }
                 catch (Exception ex)
                 {
                     LogHelper.ErrorLog(this.GetType(), ex);
+                    context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.InternalServerError, info = StatusCodeEnum.InternalServerError.GetEnumText() }));
                 }
             }
             #endregion
@@ -120,7 +120,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
                 try
                 {
                     // Deleting needs the Del button id in the caller's permission list.
-                    if (!isCheck || permission.buttonIds.Contains(((int)StatusLogEnum.Del).ToString()))  //验证权限
+                    if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)StatusLogEnum.Del).ToString())))  //验证权限
                     {
                         int rpId = Convert.ToInt32(context.Request.Form["id"]);
                         //判断是否被使用
@@ -131,7 +131,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
                         {
                             Sys_RechargePlan obj = iq.GetById(rpId);
                             iq.Delete(obj);
-                            SetLog.SetOperLog<Sys_RechargePlan>(this.operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "充值方案列表", (int)StatusLogEnum.Del, obj);
+                            SetLog.SetOperLog<Sys_RechargePlan>(this.operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "充值方案列表", (int)StatusLogEnum.Del, obj);
                         }
                         else
                         {
@@ -170,7 +170,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
                 string resultMsg = StatusCodeEnum.Success.GetEnumText();
                 try
                 {
-                    if (!isCheck || permission.buttonIds.Contains(((int)StatusLogEnum.Del).ToString()))  //验证权限
+                    if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)StatusLogEnum.Del).ToString())))  //验证权限
                     {
                         string str = context.Request.Form["data"];
                         // An empty data string deletes nothing and still reports Success.
@@ -180,6 +180,8 @@ namespace velroVik.admin.page.ashx.rechargePlan
                             // Each id is parsed as an int before being joined into the IN list; a
                             // non-numeric id throws and ends as InternalServerError.
                             str = string.Join(",", idsStr.Select(x => Convert.ToInt32(x.Trim())));
+                            // The in-use check compares the parsed ids, so "1, 2" or "02" match too.
+                            idsStr = str.Split(',');
                             //判断是否被使用
                             AD_RechargePlan obj1 = db.AD_RechargePlan.Where(b => idsStr.Contains(b.rpId.ToString())).FirstOrDefault();
                             if (obj1 == null)
@@ -189,7 +191,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
                                 // removed.
                                 List<Sys_RechargePlan> list = db.Database.SqlQuery<Sys_RechargePlan>(sql).ToList();
                                 bool result = iq.DeleteRange(str);
-                                SetLog.SetOperLog<Sys_RechargePlan>(this.operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "充值方案列表", (int)StatusLogEnum.DelRang, null, null, list);
+                                SetLog.SetOperLog<Sys_RechargePlan>(this.operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "充值方案列表", (int)StatusLogEnum.DelRang, null, null, list);
                             }
                             else
                             {
@@ -227,7 +229,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
                 string resultMsg = StatusCodeEnum.Success.GetEnumText();
                 try
                 {
-                    if (!isCheck || permission.buttonIds.Contains(((int)StatusLogEnum.Edit).ToString()))  //验证权限
+                    if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)StatusLogEnum.Edit).ToString())))  //验证权限
                     {
                         int id = Convert.ToInt32(context.Request.Form["id"]);
                         string rpName = context.Request.Form["rpName"].Trim();
@@ -270,7 +272,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
                             }
                             iq.Update(obj);
                             //保存日志开始
-                            SetLog.SetOperLog<Sys_RechargePlan>(this.operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "充值方案列表页面", (int)StatusLogEnum.Edit, obj, oldObj);
+                            SetLog.SetOperLog<Sys_RechargePlan>(this.operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "充值方案列表页面", (int)StatusLogEnum.Edit, obj, oldObj);
                             //保存日志结束
                         }
                         else

@@ -1,3 +1,4 @@
+using Common.API;
 using Common.Define;
 using Model;
 using Newtonsoft.Json;
@@ -48,7 +49,7 @@ namespace velroVik.admin.page.ashx.role
                     sql += "(SELECT ROW_NUMBER() OVER ( ORDER BY " + (string.IsNullOrEmpty(sortName) || !Regex.IsMatch(sortName, @"^[A-Za-z_][A-Za-z0-9_\.]*$") ? "r.id" : sortName) + " " + (string.Equals(sortOrder, "asc", StringComparison.OrdinalIgnoreCase) ? "asc" : "desc") + " ) AS rownumber,r.* ";
                     sql += " FROM Sys_Role r ";
                     sql += " where " + where;
-                    sql += ")A where rownumber > " + (pageSize * (pageNumber - 1));
+                    sql += ")A where rownumber > " + (pageSize * (pageNumber - 1)) + " order by rownumber";
 
                     var list = db.Database.SqlQuery<Sys_Role>(sql, paras.ToArray()).ToList();
 
@@ -60,11 +61,12 @@ namespace velroVik.admin.page.ashx.role
                     context.Response.Write("{\"total\":" + total + ",\"rows\":" + jsonstr + "}");
 
                     //记录日志
-                    SetLog.SetOperLog<Sys_Role>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "角色列表", (int)OperatorType.Search);
+                    SetLog.SetOperLog<Sys_Role>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "角色列表", (int)OperatorType.Search);
                 }
                 catch (Exception ex)
                 {
                     LogHelper.ErrorLog(GetType(), ex);
+                    context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.Error, info = StatusCodeEnum.Error.GetEnumText() }));
                 }
             }
         }

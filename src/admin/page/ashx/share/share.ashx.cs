@@ -1,3 +1,4 @@
+using Common.API;
 using Common.Define;
 using Model;
 using Newtonsoft.Json;
@@ -61,7 +62,7 @@ namespace velroVik.admin.page.ashx.share
                     if (start != "") { where += " and r.insDateTime >= @start"; paras.Add(new SqlParameter("@start", start ?? "")); }
                     // The end date gets a time of day so records from anywhere on that last day
                     // are included, e.g. 2020-01-31 becomes 2020-01-31 23:59:59.
-                    if (end != "") { where += " and r.insDateTime <= @end"; paras.Add(new SqlParameter("@end", end + " 23:59:59")); }
+                    if (!string.IsNullOrEmpty(end)) { where += " and r.insDateTime <= @end"; paras.Add(new SqlParameter("@end", end + " 23:59:59")); }
                     /* 列表参数*/
                     string sql = "";
                     sql += "SELECT TOP " + pageSize + " * FROM ";
@@ -73,7 +74,7 @@ namespace velroVik.admin.page.ashx.share
                     sql += " inner join User_Users lu on r.lUserId = lu.id ";
                     // With pageSize 20 and pageNumber 3 this keeps rownumber above 40, which is
                     // rows 41 to 60.
-                    sql += " where " + where + ")A where rownumber > " + (pageSize * (pageNumber - 1));
+                    sql += " where " + where + ")A where rownumber > " + (pageSize * (pageNumber - 1)) + " order by rownumber";
 
                     List<ShareResult> list = db.Database.SqlQuery<ShareResult>(sql, paras.ToArray()).ToList();
 
@@ -88,13 +89,13 @@ namespace velroVik.admin.page.ashx.share
                     // The body is the total plus rows shape that the list page reads for paging.
                     context.Response.Write("{\"total\":" + count + ",\"rows\":" + json + "}");
 
-                    SetLog.SetOperLog<User_Share>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "分享列表", 10);
+                    SetLog.SetOperLog<User_Share>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "分享列表", 10);
                 }
                 catch (Exception ex)
                 {
-                    // Errors are only logged, so the client gets an empty response rather than an
-                    // error payload.
+                    // On failure the client gets an error result instead of a list.
                     LogHelper.ErrorLog(this.GetType(), ex);
+                    context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.Error, info = StatusCodeEnum.Error.GetEnumText() }));
                 }
             }
         }

@@ -99,7 +99,7 @@ namespace velroVik.admin.page.ashx.shop
                     sql += " ,isnull((select sum(amount) from Shop_InOutDetail si where si.shopId= s.id and si.tranType = " + (int)Common.Define.Configure.ShopTranType.FReCharge + "),0) as fRecharge ";
                     // With pageSize 20 and pageNumber 3 this keeps rownumber above 40, giving rows
                     // 41 to 60.
-                    sql += " FROM [Shop_Shop] s inner join User_Users u on u.id = s.userId where " + where + ") A where rownumber > " + (pageSize * (pageNumber - 1));
+                    sql += " FROM [Shop_Shop] s inner join User_Users u on u.id = s.userId where " + where + ") A where rownumber > " + (pageSize * (pageNumber - 1)) + " order by rownumber";
 
                     List<shopResult> list = db.Database.SqlQuery<shopResult>(sql, paras.ToArray()).ToList();
 
@@ -113,11 +113,12 @@ namespace velroVik.admin.page.ashx.shop
 
                     context.Response.Write("{\"total\":" + count + ",\"rows\":" + json + "}");
 
-                    SetLog.SetOperLog<Shop_Shop>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "门店列表", 10);
+                    SetLog.SetOperLog<Shop_Shop>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "门店列表", 10);
                 }
                 catch (Exception ex)
                 {
                     LogHelper.ErrorLog(this.GetType(), ex);
+                    context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.ServerError, info = StatusCodeEnum.ServerError.GetEnumText() }));
                 }
             }
 
@@ -134,7 +135,7 @@ namespace velroVik.admin.page.ashx.shop
                 {
                     // With checks on, the caller needs the LI_FX button in its permission;
                     // otherwise the request is refused as Forbidden.
-                    if (!isCheck || (permission != null && permission.buttonIds.Contains(((int)ButtonEnum.LI_FX).ToString())))
+                    if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)ButtonEnum.LI_FX).ToString())))
                     {
                         int id = Convert.ToInt32(context.Request.Form["shopId"]);
                         int amt = Convert.ToInt32(context.Request.Form["amt"]);
@@ -144,9 +145,9 @@ namespace velroVik.admin.page.ashx.shop
                         // both the old and new state.
                         Shop_Shop model2 = BindHelper.CloneV2<Shop_Shop, Shop_Shop>.Trans(model);
 
-                        // The amount may equal the balance, taking it to zero, but never more. A
-                        // negative amt also passes this check.
-                        if ((decimal)amt <= model.balance)
+                        // The amount must be above zero and may equal the balance, taking it to
+                        // zero, but never more.
+                        if (amt > 0 && (decimal)amt <= model.balance)
                         {
                             //启动事务
                             using (TransactionScope scope = new TransactionScope())
@@ -178,11 +179,11 @@ namespace velroVik.admin.page.ashx.shop
                         else
                         {
                             resultCode = (int)StatusCodeEnum.Error;
-                            resultInfo = "余额不足";
+                            resultInfo = amt > 0 ? "余额不足" : "反向充值金额须大于0";
                         }
                         // This log entry is written whether the reverse recharge succeeded or
                         // failed.
-                        SetLog.SetOperLog<Shop_Shop>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "门店列表", (int)ButtonEnum.LI_FX, model, model2);
+                        SetLog.SetOperLog<Shop_Shop>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "门店列表", (int)ButtonEnum.LI_FX, model, model2);
                     }
                     else
                     {
@@ -217,7 +218,7 @@ namespace velroVik.admin.page.ashx.shop
                 {
                     // With checks on, the caller needs the LI_Edit button in its permission;
                     // otherwise the request is refused as Forbidden.
-                    if (!isCheck || (permission != null && permission.buttonIds.Contains(((int)ButtonEnum.LI_Edit).ToString())))
+                    if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)ButtonEnum.LI_Edit).ToString())))
                     {
                         int id = Convert.ToInt32(context.Request.Form["id"]);
                         // shopNO is required, since Trim throws when it is absent.
@@ -232,14 +233,16 @@ namespace velroVik.admin.page.ashx.shop
                         {
                             Type type = typeof(Shop_Shop);
                             PropertyInfo[] propertys = type.GetProperties();
-                            // Each Shop_Shop property is copied from the form field of the same
-                            // name. Missing or empty fields leave the stored value as it is, so a
-                            // field cannot be cleared this way.
+                            // Each editable Shop_Shop property is copied from the form field of the
+                            // same name; the balance, the counters, the owner and the creation time
+                            // are not, since the balance changes only through recharges with their
+                            // detail rows. Missing or empty fields leave the stored value as it is,
+                            // so a field cannot be cleared this way.
                             foreach (PropertyInfo p in propertys)
                             {
                                 var name = p.Name;
                                 var val = context.Request.Form[name];
-                                if (val != null && val.ToString() != "")
+                                if (val != null && val.ToString() != "" && EditableFields.Contains(name))
                                 {
                                     // Int and decimal fields are converted and throw on text that
                                     // is not a number; all other types are set from the raw
@@ -258,10 +261,12 @@ namespace velroVik.admin.page.ashx.shop
                                     }
                                 }
                             }
-                            // The result of Update is not checked, so the reply is Success once
-                            // this line returns without throwing.
-                            shopBiz.Update(model);
-                            SetLog.SetOperLog<Shop_Shop>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "门店列表", (int)ButtonEnum.LI_Edit, model, model2);
+                            if (!shopBiz.Update(model))
+                            {
+                                resultCode = (int)StatusCodeEnum.Error;
+                                resultInfo = StatusCodeEnum.Error.GetEnumText();
+                            }
+                            SetLog.SetOperLog<Shop_Shop>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "门店列表", (int)ButtonEnum.LI_Edit, model, model2);
 
                         }
                         else
@@ -290,6 +295,11 @@ namespace velroVik.admin.page.ashx.shop
                 context.Response.Write(JsonConvert.SerializeObject(result));
             }
         }
+
+        /// <summary>
+        /// 门店编辑可改的字段
+        /// </summary>
+        private static readonly string[] EditableFields = { "shopNO", "shopName", "shopLogo", "shopDetail", "state" };
 
         #region 自定义属性
 

@@ -1,3 +1,4 @@
+using Common.API;
 using Common.Define;
 using Model;
 using Newtonsoft.Json;
@@ -58,7 +59,7 @@ namespace velroVik.admin.page.ashx.shopInOut
                     if (start != "") { where += " and i.insDateTime >= @start"; paras.Add(new SqlParameter("@start", start ?? "")); }
                     // The end date is pushed to the last second of that day, e.g. 2020-01-31
                     // becomes 2020-01-31 23:59:59, so the whole day is included.
-                    if (end != "") { where += " and i.insDateTime <= @end"; paras.Add(new SqlParameter("@end", end + " 23:59:59")); }
+                    if (!string.IsNullOrEmpty(end)) { where += " and i.insDateTime <= @end"; paras.Add(new SqlParameter("@end", end + " 23:59:59")); }
                     /* 列表参数*/
                     string sql = "";
                     sql += "SELECT TOP " + pageSize + " * FROM ";
@@ -67,7 +68,7 @@ namespace velroVik.admin.page.ashx.shopInOut
                     sql += " inner join Shop_Shop s on i.shopId = s.id ";
                     // Paging skips pageSize times the number of earlier pages, e.g. pageSize 20
                     // and page 2 keeps rownumber above 20.
-                    sql += " where " + where + ")A where rownumber > " + (pageSize * (pageNumber - 1));
+                    sql += " where " + where + ")A where rownumber > " + (pageSize * (pageNumber - 1)) + " order by rownumber";
 
                     List<ShopInOutResult> list = db.Database.SqlQuery<ShopInOutResult>(sql, paras.ToArray()).ToList();
 
@@ -81,12 +82,13 @@ namespace velroVik.admin.page.ashx.shopInOut
 
                     context.Response.Write("{\"total\":" + count + ",\"rows\":" + json + "}");
 
-                    SetLog.SetOperLog<Shop_InOutDetail>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "门店交易明细列表", 10);
+                    SetLog.SetOperLog<Shop_InOutDetail>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "门店交易明细列表", 10);
                 }
                 catch (Exception ex)
                 {
-                    // Failures are only logged, so the caller receives an empty body.
+                    // On failure the client gets an error result instead of a list.
                     LogHelper.ErrorLog(this.GetType(), ex);
+                    context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.Error, info = StatusCodeEnum.Error.GetEnumText() }));
                 }
             }
         }

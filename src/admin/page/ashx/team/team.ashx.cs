@@ -96,7 +96,7 @@ namespace velroVik.admin.page.ashx.team
                             condition += " and r.insDateTime >= @start";
                             paras["@start"] = start;
                         }
-                        if (end != "")
+                        if (!string.IsNullOrEmpty(end))
                         {
                             // The end date is a day string, so the time is appended to take in the
                             // whole day; "2020-01-31" becomes "2020-01-31 23:59:59".
@@ -117,7 +117,7 @@ namespace velroVik.admin.page.ashx.team
                         sql += " inner join User_Users u on r.userId = u.id ";
                         sql += " inner join User_Users lu on r.lUserId = lu.id ";
                         sql += " where " + condition;
-                        sql += ")A where rownumber > " + (pageSize * (pageNumber - 1));
+                        sql += ")A where rownumber > " + (pageSize * (pageNumber - 1)) + " order by rownumber";
                         //数据
                         List<RelaResult> list = db.Database.SqlQuery<RelaResult>(sql, sqlParams()).ToList<RelaResult>();
                         // The count uses the same joins and condition, so relations whose user or
@@ -129,11 +129,12 @@ namespace velroVik.admin.page.ashx.team
                         context.Response.Write("{\"total\":" + total + ",\"rows\":" + rows + "}");
 
                         //log
-                        SetLog.SetOperLog<User_Rela>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "团队列表", (int)LogTypeEnum.Select, null, null, null);
+                        SetLog.SetOperLog<User_Rela>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "团队列表", (int)LogTypeEnum.Select, null, null, null);
                     }
                     catch (Exception ex)
                     {
                         LogHelper.ErrorLog(this.GetType(), ex);
+                        context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.Exception, info = StatusCodeEnum.Exception.GetEnumText() }));
                     }
                     break;
                 #endregion
@@ -148,7 +149,7 @@ namespace velroVik.admin.page.ashx.team
                     string info = StatusCodeEnum.Success.GetEnumText();
                     try
                     {
-                        if (isCheck && !permission.buttonIds.Contains(40.ToString()))
+                        if (isCheck && (permission == null || !permission.buttonIds.Split(',').Contains(40.ToString())))
                         {
                             statusCode = (int)StatusCodeEnum.NoPermission;
                             info = StatusCodeEnum.NoPermission.GetEnumText();
@@ -230,7 +231,7 @@ namespace velroVik.admin.page.ashx.team
                                 }
 
                                 //log
-                                SetLog.SetOperLog<User_Rela>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "团队列表", (int)LogTypeEnum.Modify, m, oldM, null);
+                                SetLog.SetOperLog<User_Rela>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "团队列表", (int)LogTypeEnum.Modify, m, oldM, null);
                             }
                             else
                             {

@@ -67,7 +67,7 @@ namespace velroVik.admin.page.ashx.userInOut
                         string sortOrder = context.Request.Params["sortOrder"];
                         int userId = string.IsNullOrEmpty(context.Request.Params["userId"]) ? 0 : Convert.ToInt32(context.Request.Params["userId"]);
                         // nickName must be present in the request, or Trim throws and the catch
-                        // logs it with no response body.
+                        // answers an error result.
                         string nickName = context.Request.Params["nickName"].Trim();
                         int tranType = string.IsNullOrEmpty(context.Request.Params["tranType"]) ? 0 : Convert.ToInt32(context.Request.Params["tranType"]);
                         string start = context.Request.Params["start"];
@@ -105,7 +105,7 @@ namespace velroVik.admin.page.ashx.userInOut
                             condition += " and i.insDateTime >= @start";
                             paras["@start"] = start;
                         }
-                        if (end != "")
+                        if (!string.IsNullOrEmpty(end))
                         {
                             // Appending the time takes in the whole end day.
                             condition += " and i.insDateTime <= @end + ' 23:59:59'";
@@ -121,7 +121,7 @@ namespace velroVik.admin.page.ashx.userInOut
                         sql += " where " + condition;
                         // Gives rows (pageNumber-1)*pageSize+1 up to pageNumber*pageSize;
                         // pageNumber 1 starts from row 1.
-                        sql += " )A where rownumber > " + (pageSize * (pageNumber - 1));
+                        sql += " )A where rownumber > " + (pageSize * (pageNumber - 1)) + " order by rownumber";
                         //查询
                         List<userInOutResult> list = db.Database.SqlQuery<userInOutResult>(sql, sqlParams()).ToList<userInOutResult>();
                         // Same join and condition as the page query, so the total counts only
@@ -132,11 +132,12 @@ namespace velroVik.admin.page.ashx.userInOut
                         context.Response.Write("{\"total\":" + total + ",\"rows\":" + rows + "}");
 
                         //log
-                        SetLog.SetOperLog<User_InOutDetail>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "用户交易明细列表", (int)LogTypeEnum.Select, null, null, null);
+                        SetLog.SetOperLog<User_InOutDetail>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "用户交易明细列表", (int)LogTypeEnum.Select, null, null, null);
                     }
                     catch (Exception ex)
                     {
                         LogHelper.ErrorLog(this.GetType(), ex);
+                        context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.Error, info = StatusCodeEnum.Error.GetEnumText() }));
                     }
                     break;
                     #endregion

@@ -145,7 +145,7 @@ namespace velroVik.admin.page.ashx.users
                         sql += " ,isnull((select sum(amount) from User_With uw where uw.userId = u.id and uw.state = 10),0) as withingAmount ";
                         sql += " FROM [User_Users] u ";
                         sql += " where " + condition;
-                        sql += ") A where rownumber > " + (pageSize * (pageNumber - 1));
+                        sql += ") A where rownumber > " + (pageSize * (pageNumber - 1)) + " order by rownumber";
                         //查询
                         List<UserResult> list = db.Database.SqlQuery<UserResult>(sql, sqlParams()).ToList<UserResult>();
                         // The count needs no sums, only the same condition on User_Users.
@@ -155,11 +155,12 @@ namespace velroVik.admin.page.ashx.users
                         context.Response.Write("{\"total\":" + total + ",\"rows\":" + rows + "}");
 
                         //log
-                        SetLog.SetOperLog<User_Users>(operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "用户页面", (int)LogTypeEnum.Select, null, null, null);
+                        SetLog.SetOperLog<User_Users>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "用户页面", (int)LogTypeEnum.Select, null, null, null);
                     }
                     catch (Exception ex)
                     {
                         LogHelper.ErrorLog(this.GetType(), ex);
+                        context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.Error, info = StatusCodeEnum.Error.GetEnumText() }));
                     }
                     break;
                     #endregion

@@ -70,7 +70,7 @@ namespace velroVik.admin.page.ashx.with
                     {
                         where += " and w.insDateTime >= @start";
                     }
-                    if (end != "")
+                    if (!string.IsNullOrEmpty(end))
                     {
                         where += " and w.insDateTime <= @end";
                     }
@@ -95,7 +95,7 @@ namespace velroVik.admin.page.ashx.with
                     sql += " where " + where;
                     // Rows are numbered from 1, so page 3 with pageSize 10 skips rownumber 1..20
                     // and TOP 10 returns 21..30.
-                    sql += " )A where rownumber > " + pageSize * (pageIndex - 1);
+                    sql += " )A where rownumber > " + pageSize * (pageIndex - 1) + " order by rownumber";
                     List<withResult> retList = db.Database.SqlQuery<withResult>(sql, sqlParams()).ToList();
                     // The count uses the same join and where string so that total matches the
                     // filtered list the pager shows.
@@ -105,20 +105,20 @@ namespace velroVik.admin.page.ashx.with
                     // The response is the {total, rows} shape a client-side paged table reads.
                     context.Response.Write("{\"total\":" + total + ",\"rows\":" + rows + "}");
                     //記錄操作日志
-                    SetLog.SetOperLog<User_With>(this.operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "提现列表", (int)Configure.operEnum.getList);
+                    SetLog.SetOperLog<User_With>(this.operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "提现列表", (int)Configure.operEnum.getList);
                 }
                 catch (Exception ex)
                 {
-                    // On failure the error is only logged and nothing is written, so the client
-                    // gets an empty body.
+                    // On failure the client gets an error result instead of a list.
                     LogHelper.ErrorLog(this.GetType(), ex);
+                    context.Response.Write(JsonConvert.SerializeObject(new ResultData { statusCode = (int)StatusCodeEnum.InternalServerError, info = StatusCodeEnum.InternalServerError.GetEnumText() }));
                 }
             }
             #endregion
 
 
-            // Approves a withdrawal: marks it passed, then sends the amount to the user's WeChat
-            // account.
+            // Approves a withdrawal still applying: marks it passed, then sends the amount to the
+            // user's WeChat account; the passed state is kept only when the transfer is paid.
             if (act == "pass")
             {
                 ResultData result = new ResultData();
@@ -128,7 +128,7 @@ namespace velroVik.admin.page.ashx.with
                 {
                     // With isCheck on, approving needs the updateStatus button permission;
                     // otherwise Forbidden is returned and nothing changes.
-                    if (isCheck && !permission.buttonIds.Contains(((int)Configure.operEnum.updateStatus).ToString()))
+                    if (isCheck && (permission == null || !permission.buttonIds.Split(',').Contains(((int)Configure.operEnum.updateStatus).ToString())))
                     {
                         code = (int)StatusCodeEnum.Forbidden;
                         info = ((StatusCodeEnum)StatusCodeEnum.Forbidden).GetEnumText();
@@ -147,6 +147,8 @@ namespace velroVik.admin.page.ashx.with
                             // FirstOrDefault returns null for an unknown id, and the next line
                             // then throws, which ends in InternalServerError.
                             User_With model = db.User_With.FirstOrDefault(w => w.id == data.id);
+                            // A withdrawal already passed or rejected is not paid again.
+                            isSuccess &= model.state == (int)Configure.WithState.Applying;
                             model.state = (int)Configure.WithState.Passed;
                             model.passDateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             isSuccess &= withDao.Update(model);
@@ -161,8 +163,7 @@ namespace velroVik.admin.page.ashx.with
                             // exactly 32 hex characters.
                             rapPag.SetValue("nonce_str", GenerateNonceStr());//随机字符串，不长于32位
                             rapPag.SetValue("spbill_create_ip", "8.8.8.8");
-                            // Each approval sends a fresh random trade number, so the same request
-                            // approved twice is sent as two separate transfers.
+                            // Each approval sends a fresh random trade number.
                             rapPag.SetValue("partner_trade_no", GenerateNonceStr());
                             rapPag.SetValue("device_info", "8.8.8.8");
                             rapPag.SetValue("openid", user.openId);
@@ -176,15 +177,16 @@ namespace velroVik.admin.page.ashx.with
                             // covers all the values present.
                             rapPag.SetValue("sign", rapPag.MakeSign());
 
-                            // The call to the payment service is made before scope.Complete, so a
-                            // later rollback of the state does not undo the transfer.
-                            WxPayData re = WxPayAPI.WxPayApi.Transfers(rapPag, 6);
-                            if (re != null)
+                            // The payment service is called only when the state change stands, and
+                            // before scope.Complete: a transfer that is not paid (e.g. 余额不足) keeps
+                            // the withdrawal applying and answers the service's reason.
+                            WxPayData re = isSuccess ? WxPayAPI.WxPayApi.Transfers(rapPag, 6) : null;
+                            if (re != null && Convert.ToString(re.GetValue("result_code")) != "SUCCESS")
                             {
-                                context.Response.Write("余额不足");
+                                code = (int)StatusCodeEnum.SuccessAndDoError;
+                                info = Convert.ToString(re.GetValue("err_code_des") ?? re.GetValue("return_msg"));
                             }
-
-                            if (isSuccess)
+                            else if (isSuccess)
                             {
                                 scope.Complete();
                             }
@@ -195,7 +197,7 @@ namespace velroVik.admin.page.ashx.with
                             }
                         }
                         //記錄操作日志
-                        SetLog.SetOperLog<Sys_Admin>(this.operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "提现列表", (int)Configure.operEnum.updateStatus);
+                        SetLog.SetOperLog<Sys_Admin>(this.operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "提现列表", (int)Configure.operEnum.updateStatus);
                     }
                 }
                 catch (Exception ex)
@@ -209,8 +211,6 @@ namespace velroVik.admin.page.ashx.with
                     result.statusCode = code;
                     result.info = info;
                 }
-                // This JSON is written after any earlier text, so the client may receive two
-                // pieces in one body.
                 context.Response.Write((JsonConvert.SerializeObject(result)));
             }
 
@@ -226,7 +226,7 @@ namespace velroVik.admin.page.ashx.with
                 try
                 {
                     // Rejecting is gated by the setZero button permission, not updateStatus.
-                    if (isCheck && !permission.buttonIds.Contains(((int)Configure.operEnum.setZero).ToString()))
+                    if (isCheck && (permission == null || !permission.buttonIds.Split(',').Contains(((int)Configure.operEnum.setZero).ToString())))
                     {
                         code = (int)StatusCodeEnum.Forbidden;
                         info = ((StatusCodeEnum)StatusCodeEnum.Forbidden).GetEnumText();
@@ -234,7 +234,8 @@ namespace velroVik.admin.page.ashx.with
                     else
                     {
                         // The state change and the refund entry commit together; if either DAO
-                        // call reports failure, neither is kept.
+                        // call reports failure, or the withdrawal is no longer applying, neither is
+                        // kept.
                         using (TransactionScope scope = new TransactionScope())
                         {
                             var data = new
@@ -243,6 +244,8 @@ namespace velroVik.admin.page.ashx.with
                             };
                             bool isSuccess = true;
                             User_With with = db.User_With.FirstOrDefault(w => w.id == data.id);
+                            // A withdrawal already rejected or passed is not refunded again.
+                            isSuccess &= with.state == (int)Configure.WithState.Applying;
                             with.state = (int)Configure.WithState.Deny;
                             isSuccess &= withDao.Update(with);
                             User_InOutDetail detail = new User_InOutDetail();
@@ -263,7 +266,7 @@ namespace velroVik.admin.page.ashx.with
                             }
                         }
                         //記錄操作日志
-                        SetLog.SetOperLog<Sys_Admin>(this.operLog, context.Request.UrlReferrer.ToString().Split('/').Last().Split('?').First(), "提现列表", (int)Configure.operEnum.setZero);
+                        SetLog.SetOperLog<Sys_Admin>(this.operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "提现列表", (int)Configure.operEnum.setZero);
                     }
                 }
                 catch (Exception ex)
