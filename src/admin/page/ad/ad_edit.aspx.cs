@@ -148,7 +148,7 @@ namespace velroVik.admin.page.ad
                 Model.Shop_AD checkModel;
                 if (editId == 0)
                 {
-                    if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)OperatorType.Save).ToString())))
+                    if (!isCheck || permission.buttonIds.Split(',').Contains(((int)OperatorType.Save).ToString()))
                     {
                         checkModel = null;
                         if (checkModel == null)
@@ -181,7 +181,7 @@ namespace velroVik.admin.page.ad
                 }
                 else
                 {
-                    if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)OperatorType.Edit).ToString())))
+                    if (!isCheck || permission.buttonIds.Split(',').Contains(((int)OperatorType.Edit).ToString()))
                     {
                         Model.Shop_AD oldModel = baseDao.GetById(editId);
                         checkModel = null;

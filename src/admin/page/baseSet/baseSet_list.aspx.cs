@@ -58,7 +58,7 @@ namespace velroVik.admin.page.baseSet
             {
                 // With aw set, saving needs the "put" button permission; without it an alert is
                 // shown and nothing is written.
-                if (aw && (permission == null || !permission.buttonIds.Split(',').Contains(((int)Configure.operEnum.put).ToString())))
+                if (aw && !permission.buttonIds.Split(',').Contains(((int)Configure.operEnum.put).ToString()))
                 {
                     PageHelper.Alert("提示！", ((StatusCodeEnum)StatusCodeEnum.Forbidden).GetEnumText());
                     return;

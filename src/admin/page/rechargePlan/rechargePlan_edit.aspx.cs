@@ -80,7 +80,7 @@ namespace velroVik.admin.page.rechargePlan
                 {
                     // Adding needs the Add button id in the role's button list unless checking is
                     // off.
-                    if (isCheck == false || (permission != null && permission.buttonIds.Split(',').Contains(((int)buttonEnum.Add).ToString())))
+                    if (isCheck == false || permission.buttonIds.Split(',').Contains(((int)buttonEnum.Add).ToString()))
                     {
                         // 判断充值方案是否已存在
                         if (dbOper == null)
@@ -120,7 +120,7 @@ namespace velroVik.admin.page.rechargePlan
                 else
                 {
                     // 编辑
-                    if (isCheck == false || (permission != null && permission.buttonIds.Split(',').Contains(((int)buttonEnum.Update).ToString())))
+                    if (isCheck == false || permission.buttonIds.Split(',').Contains(((int)buttonEnum.Update).ToString()))
                     {
                         rechargePlan = baseDao.GetById(editId);
                         // 判断充值方案是否已存在

@@ -73,7 +73,7 @@ namespace velroVik.admin.page.role
                     Sys_Role role = null;
                     if (editId == 0)
                     {
-                        if (_flag_Add_Edit_Btn == false || (permission != null && permission.buttonIds.Split(',').Contains(((int)buttonEnum.Add).ToString())))
+                        if (_flag_Add_Edit_Btn == false || permission.buttonIds.Split(',').Contains(((int)buttonEnum.Add).ToString()))
                         {
                             if (dbOper == null)
                             {
@@ -109,7 +109,7 @@ namespace velroVik.admin.page.role
                     //编辑
                     else
                     {
-                        if (_flag_Add_Edit_Btn == false || (permission != null && permission.buttonIds.Split(',').Contains(((int)buttonEnum.Update).ToString())))
+                        if (_flag_Add_Edit_Btn == false || permission.buttonIds.Split(',').Contains(((int)buttonEnum.Update).ToString()))
                         {
                             role = baseDao.GetById(editId);
                             // 判断权限是否已存在

@@ -125,7 +125,7 @@ namespace velroVik.admin.page.ashx.ad
                     string info = StatusCodeEnum.OK.GetEnumText();
                     try
                     {
-                        if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.查看审核广告).ToString())))
+                        if (!isCheck || permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.查看审核广告).ToString()))
                         {
                             var id = Convert.ToInt32(context.Request.Form["id"]);//广告Id
                             var isSuccess = true;
@@ -170,7 +170,7 @@ namespace velroVik.admin.page.ashx.ad
                     info = StatusCodeEnum.OK.GetEnumText();
                     try
                     {
-                        if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.查看审核广告).ToString())))
+                        if (!isCheck || permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.查看审核广告).ToString()))
                         {
                             var id = Convert.ToInt32(context.Request.Form["id"]);//广告Id
                             var isSuccess = true;

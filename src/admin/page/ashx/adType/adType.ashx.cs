@@ -108,7 +108,7 @@ namespace velroVik.admin.page.ashx.adType
                     {
                         // With isCheck false the button check is skipped; otherwise the user's
                         // button list must hold the delete button id as a string.
-                        if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.分类删除).ToString())))
+                        if (!isCheck || permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.分类删除).ToString()))
                         {
                             var id = Convert.ToInt32(context.Request.Form["id"]);//分类Id
                             // A category still used by any Shop_AD row is not deleted, and the
@@ -154,7 +154,7 @@ namespace velroVik.admin.page.ashx.adType
                     info = StatusCodeEnum.OK.GetEnumText();
                     try
                     {
-                        if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.分类删除).ToString())))
+                        if (!isCheck || permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.分类删除).ToString()))
                         {
                             var data = context.Request.Form["data"]; //选中列的Id串（以逗号分隔）
                             // The data field holds comma-separated ids; an empty string returns OK
@@ -214,7 +214,7 @@ namespace velroVik.admin.page.ashx.adType
                     info = StatusCodeEnum.OK.GetEnumText();
                     try
                     {
-                        if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.分类编辑).ToString())))
+                        if (!isCheck || permission.buttonIds.Split(',').Contains(((int)Configure.ButtonId.分类编辑).ToString()))
                         {
                             var id = Convert.ToInt32(context.Request.Form["id"]);//递增 
                             var typeName = context.Request.Form["typeName"].Trim();//分类名称

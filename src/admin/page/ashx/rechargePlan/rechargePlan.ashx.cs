@@ -120,7 +120,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
                 try
                 {
                     // Deleting needs the Del button id in the caller's permission list.
-                    if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)StatusLogEnum.Del).ToString())))  //验证权限
+                    if (!isCheck || permission.buttonIds.Split(',').Contains(((int)StatusLogEnum.Del).ToString()))  //验证权限
                     {
                         int rpId = Convert.ToInt32(context.Request.Form["id"]);
                         //判断是否被使用
@@ -170,7 +170,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
                 string resultMsg = StatusCodeEnum.Success.GetEnumText();
                 try
                 {
-                    if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)StatusLogEnum.Del).ToString())))  //验证权限
+                    if (!isCheck || permission.buttonIds.Split(',').Contains(((int)StatusLogEnum.Del).ToString()))  //验证权限
                     {
                         string str = context.Request.Form["data"];
                         // An empty data string deletes nothing and still reports Success.
@@ -229,7 +229,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
                 string resultMsg = StatusCodeEnum.Success.GetEnumText();
                 try
                 {
-                    if (!isCheck || (permission != null && permission.buttonIds.Split(',').Contains(((int)StatusLogEnum.Edit).ToString())))  //验证权限
+                    if (!isCheck || permission.buttonIds.Split(',').Contains(((int)StatusLogEnum.Edit).ToString()))  //验证权限
                     {
                         int id = Convert.ToInt32(context.Request.Form["id"]);
                         string rpName = context.Request.Form["rpName"].Trim();

@@ -149,7 +149,7 @@ namespace velroVik.admin.page.ashx.team
                     string info = StatusCodeEnum.Success.GetEnumText();
                     try
                     {
-                        if (isCheck && (permission == null || !permission.buttonIds.Split(',').Contains(40.ToString())))
+                        if (isCheck && !permission.buttonIds.Split(',').Contains(40.ToString()))
                         {
                             statusCode = (int)StatusCodeEnum.NoPermission;
                             info = StatusCodeEnum.NoPermission.GetEnumText();

@@ -128,7 +128,7 @@ namespace velroVik.admin.page.ashx.with
                 {
                     // With isCheck on, approving needs the updateStatus button permission;
                     // otherwise Forbidden is returned and nothing changes.
-                    if (isCheck && (permission == null || !permission.buttonIds.Split(',').Contains(((int)Configure.operEnum.updateStatus).ToString())))
+                    if (isCheck && !permission.buttonIds.Split(',').Contains(((int)Configure.operEnum.updateStatus).ToString()))
                     {
                         code = (int)StatusCodeEnum.Forbidden;
                         info = ((StatusCodeEnum)StatusCodeEnum.Forbidden).GetEnumText();
@@ -226,7 +226,7 @@ namespace velroVik.admin.page.ashx.with
                 try
                 {
                     // Rejecting is gated by the setZero button permission, not updateStatus.
-                    if (isCheck && (permission == null || !permission.buttonIds.Split(',').Contains(((int)Configure.operEnum.setZero).ToString())))
+                    if (isCheck && !permission.buttonIds.Split(',').Contains(((int)Configure.operEnum.setZero).ToString()))
                     {
                         code = (int)StatusCodeEnum.Forbidden;
                         info = ((StatusCodeEnum)StatusCodeEnum.Forbidden).GetEnumText();
