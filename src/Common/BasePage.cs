@@ -30,7 +30,7 @@ namespace Common
         /// <summary>
         /// 权限验证开关
         /// </summary>
-        protected bool aw = true;
+        protected bool checkRights = true;
 
         /// <summary>
         /// 添加、编辑按钮权限验证开关

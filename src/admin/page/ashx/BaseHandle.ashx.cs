@@ -29,7 +29,7 @@ namespace velroVik.admin.page.ashx
         /// </summary>
         protected Sys_OperLog operLog = null;
 
-        protected bool ax = true;
+        protected bool checkRights = true;
 
         public void ProcessRequest(HttpContext context)
         {

@@ -39,7 +39,7 @@ namespace velroVik.admin.page.baseSet
         protected void Page_Load(object sender, EventArgs e)
         {
             // The page's own path is used as the permission key for the role check.
-            CheckRole(HttpContext.Current.Request.FilePath, aw);
+            CheckRole(HttpContext.Current.Request.FilePath, checkRights);
             if (!IsPostBack)
             {
                 // Settings are a single row; FirstOrDefault takes the first one, and the controls
@@ -56,11 +56,11 @@ namespace velroVik.admin.page.baseSet
         {
             try
             {
-                // With aw set, saving needs the "put" button permission; without it an alert is
+                // With checkRights set, saving needs the "put" button permission; without it an alert is
                 // shown and nothing is written.
-                if (aw && !permission.buttonIds.Split(',').Contains(((int)Configure.operEnum.put).ToString()))
+                if (checkRights && !permission.buttonIds.Split(',').Contains(((int)Configure.operEnum.put).ToString()))
                 {
-                    PageHelper.Alert("提示！", ((StatusCodeEnum)StatusCodeEnum.Forbidden).GetEnumText());
+                    PageHelper.Alert("提示！", StatusCodeEnum.Forbidden.GetEnumText());
                     return;
                 }
                 // The row is read again on postback instead of being kept in view state, so values

@@ -25,7 +25,7 @@ namespace velroVik.admin.page.ashx.admin
 
             string act = context.Request.Params["act"];
 
-            CheckRole("/admin/page/admin/admin_list.aspx", ax);
+            CheckRole("/admin/page/admin/admin_list.aspx", checkRights);
 
             if (act == "getList")
             {
@@ -91,7 +91,7 @@ namespace velroVik.admin.page.ashx.admin
                 string msg = StatusCodeEnum.OK.GetEnumText();
                 try
                 {
-                    if (!ax || permission.buttonIds.Split(',').Contains(((int)OperatorType.Delete).ToString()))
+                    if (!checkRights || permission.buttonIds.Split(',').Contains(((int)OperatorType.Delete).ToString()))
                     {
                         int id = Convert.ToInt32(context.Request.Form["id"]);
 
@@ -128,7 +128,7 @@ namespace velroVik.admin.page.ashx.admin
                 string msg = StatusCodeEnum.OK.GetEnumText();
                 try
                 {
-                    if (!ax || permission.buttonIds.Split(',').Contains(((int)OperatorType.DeleteAll).ToString()))
+                    if (!checkRights || permission.buttonIds.Split(',').Contains(((int)OperatorType.DeleteAll).ToString()))
                     {
                         string data = context.Request.Form["data"];
                         data = string.Join(",", data.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(i => Convert.ToInt32(i.Trim())));
@@ -169,7 +169,7 @@ namespace velroVik.admin.page.ashx.admin
                 string msg = StatusCodeEnum.OK.GetEnumText();
                 try
                 {
-                    if (!ax || permission.buttonIds.Split(',').Contains(((int)OperatorType.Edit).ToString()))
+                    if (!checkRights || permission.buttonIds.Split(',').Contains(((int)OperatorType.Edit).ToString()))
                     {                        
                         int id = Convert.ToInt32(context.Request.Form["id"].Trim());
 

@@ -220,10 +220,10 @@ namespace velroVik.admin.page.ashx.common
                         Directory.CreateDirectory(physicalDir);
                     }
                     Image img = Image.FromStream(ms);
-                    var ex = GetImageSuffix(img);
-                    newFileName = newFileName + "." + ex;
+                    var suffix = GetImageSuffix(img);
+                    newFileName = newFileName + "." + suffix;
                     System.Drawing.Imaging.ImageFormat imageFormat = System.Drawing.Imaging.ImageFormat.Png;
-                    switch (ex)//格式化图片格式
+                    switch (suffix)//格式化图片格式
                     {
                         case "jpg":
                             imageFormat = System.Drawing.Imaging.ImageFormat.Jpeg;
@@ -244,8 +244,7 @@ namespace velroVik.admin.page.ashx.common
                     bmp.Dispose();
                     img.Dispose();
                     ms.Close();
-                    string url = dirPath;
-                    return url.Split('~')[1] + newFileName;
+                    return dirPath.Split('~')[1] + newFileName;
                 }
                 finally
                 {
@@ -333,8 +332,7 @@ namespace velroVik.admin.page.ashx.common
                     attmCompress.Dispose();
                     bmp.Dispose();
                     ms.Close();
-                    string url = dirPath;
-                    return url.Split('~')[1] + newFileName;
+                    return dirPath.Split('~')[1] + newFileName;
                 }
                 finally
                 {
@@ -431,7 +429,7 @@ namespace velroVik.admin.page.ashx.common
 
                 double percent = 1;
 
-                percent = (double)((double)iWidth / (double)iHeight) * ((double)srcImage.Height / (double)srcImage.Width);
+                percent = ((double)iWidth / (double)iHeight) * ((double)srcImage.Height / (double)srcImage.Width);
 
                 if (percent > 1)
                 {

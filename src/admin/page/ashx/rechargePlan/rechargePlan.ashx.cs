@@ -30,7 +30,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
         /// </summary>
         public override void AjaxProcess(HttpContext context)
         {
-            BaseDao<Sys_RechargePlan> iq = new BaseDao<Sys_RechargePlan>();
+            BaseDao<Sys_RechargePlan> dao = new BaseDao<Sys_RechargePlan>();
 
             context.Response.ContentType = "text/plain";
             string act = context.Request.Params["act"];
@@ -129,8 +129,8 @@ namespace velroVik.admin.page.ashx.rechargePlan
                         // otherwise AdIsUsed is returned and nothing changes.
                         if (obj1 == null)
                         {
-                            Sys_RechargePlan obj = iq.GetById(rpId);
-                            iq.Delete(obj);
+                            Sys_RechargePlan obj = dao.GetById(rpId);
+                            dao.Delete(obj);
                             SetLog.SetOperLog<Sys_RechargePlan>(this.operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "充值方案列表", (int)StatusLogEnum.Del, obj);
                         }
                         else
@@ -190,7 +190,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
                                 // The rows are read before deletion so the log can record what was
                                 // removed.
                                 List<Sys_RechargePlan> list = db.Database.SqlQuery<Sys_RechargePlan>(sql).ToList();
-                                bool result = iq.DeleteRange(str);
+                                bool result = dao.DeleteRange(str);
                                 SetLog.SetOperLog<Sys_RechargePlan>(this.operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "充值方案列表", (int)StatusLogEnum.DelRang, null, null, list);
                             }
                             else
@@ -233,14 +233,14 @@ namespace velroVik.admin.page.ashx.rechargePlan
                     {
                         int id = Convert.ToInt32(context.Request.Form["id"]);
                         string rpName = context.Request.Form["rpName"].Trim();
-                        Sys_RechargePlan obj = iq.GetById(id);
+                        Sys_RechargePlan obj = dao.GetById(id);
                         // A copy taken before any form values are applied, logged as the old state
                         // next to the edited one.
                         Sys_RechargePlan oldObj = BindHelper.CloneV2<Sys_RechargePlan, Sys_RechargePlan>.Trans(obj);
-                        Sys_RechargePlan cityN = db.Sys_RechargePlan.Where(b => b.rpName == rpName).FirstOrDefault();
+                        Sys_RechargePlan sameNamePlan = db.Sys_RechargePlan.Where(b => b.rpName == rpName).FirstOrDefault();
                         // The name may be kept unchanged; a different name is rejected when
                         // another plan already has it.
-                        if (cityN == null || obj.rpName == rpName)
+                        if (sameNamePlan == null || obj.rpName == rpName)
                         {
                             Type t = typeof(Sys_RechargePlan);
                             PropertyInfo[] pro = t.GetProperties();
@@ -270,7 +270,7 @@ namespace velroVik.admin.page.ashx.rechargePlan
                                     }
                                 }
                             }
-                            iq.Update(obj);
+                            dao.Update(obj);
                             //保存日志开始
                             SetLog.SetOperLog<Sys_RechargePlan>(this.operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "充值方案列表页面", (int)StatusLogEnum.Edit, obj, oldObj);
                             //保存日志结束

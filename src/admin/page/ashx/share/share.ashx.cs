@@ -89,7 +89,7 @@ namespace velroVik.admin.page.ashx.share
                     // The body is the total plus rows shape that the list page reads for paging.
                     context.Response.Write("{\"total\":" + count + ",\"rows\":" + json + "}");
 
-                    SetLog.SetOperLog<User_Share>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "分享列表", 10);
+                    SetLog.SetOperLog<User_Share>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "分享列表", (int)OperType.get);
                 }
                 catch (Exception ex)
                 {

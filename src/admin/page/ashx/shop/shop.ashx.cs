@@ -113,7 +113,7 @@ namespace velroVik.admin.page.ashx.shop
 
                     context.Response.Write("{\"total\":" + count + ",\"rows\":" + json + "}");
 
-                    SetLog.SetOperLog<Shop_Shop>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "门店列表", 10);
+                    SetLog.SetOperLog<Shop_Shop>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "门店列表", (int)OperType.get);
                 }
                 catch (Exception ex)
                 {
@@ -147,7 +147,7 @@ namespace velroVik.admin.page.ashx.shop
 
                         // The amount must be above zero and may equal the balance, taking it to
                         // zero, but never more.
-                        if (amt > 0 && (decimal)amt <= model.balance)
+                        if (amt > 0 && amt <= model.balance)
                         {
                             //启动事务
                             using (TransactionScope scope = new TransactionScope())
@@ -155,11 +155,11 @@ namespace velroVik.admin.page.ashx.shop
                                 // The balance update and the detail insert share one scope. Unless
                                 // Complete is reached, both are rolled back when the scope is
                                 // disposed.
-                                model.balance = model.balance - (decimal)amt;
+                                model.balance = model.balance - amt;
                                 flag &= shopBiz.Update(model);
                                 Shop_InOutDetail io = new Shop_InOutDetail();
                                 io.shopId = id;
-                                io.amount = (decimal)amt;
+                                io.amount = amt;
                                 io.tranType = (int)Common.Define.Configure.ShopTranType.FReCharge;
                                 // insDateTime is stored as text in this format, which the date
                                 // filters in the lists compare against.

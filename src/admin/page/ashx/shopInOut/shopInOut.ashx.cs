@@ -82,7 +82,7 @@ namespace velroVik.admin.page.ashx.shopInOut
 
                     context.Response.Write("{\"total\":" + count + ",\"rows\":" + json + "}");
 
-                    SetLog.SetOperLog<Shop_InOutDetail>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "门店交易明细列表", 10);
+                    SetLog.SetOperLog<Shop_InOutDetail>(operLog, Convert.ToString(context.Request.UrlReferrer).Split('/').Last().Split('?').First(), "门店交易明细列表", (int)OperType.get);
                 }
                 catch (Exception ex)
                 {

@@ -32,7 +32,7 @@ namespace velroVik.admin.page.ashx.team
         private bool isCheck = true;
         public override void AjaxProcess(HttpContext context)
         {
-            BaseDao<User_Rela> h = new BaseDao<User_Rela>();
+            BaseDao<User_Rela> dao = new BaseDao<User_Rela>();
             context.Response.ContentType = "text/plain";
             //获取行为
             var act = context.Request.Params["act"];
@@ -145,11 +145,11 @@ namespace velroVik.admin.page.ashx.team
                 case "edit":
                     #region "修改数据"
                     ResultData rd = new ResultData();
-                    int statusCode = 200;
+                    int statusCode = (int)StatusCodeEnum.Success;
                     string info = StatusCodeEnum.Success.GetEnumText();
                     try
                     {
-                        if (isCheck && !permission.buttonIds.Split(',').Contains(40.ToString()))
+                        if (isCheck && !permission.buttonIds.Split(',').Contains(((int)OperatorType.Edit).ToString()))
                         {
                             statusCode = (int)StatusCodeEnum.NoPermission;
                             info = StatusCodeEnum.NoPermission.GetEnumText();
@@ -163,7 +163,7 @@ namespace velroVik.admin.page.ashx.team
                             };
 
                             var id = Convert.ToInt32(context.Request.Form["id"]);
-                            User_Rela m = h.GetById(id);
+                            User_Rela m = dao.GetById(id);
 
                             #region "旧值"
                             // A copy taken before the form is applied, so the log can record old
@@ -208,21 +208,21 @@ namespace velroVik.admin.page.ashx.team
                                 // checked the same way against openId.
                                 if (dm.openId != "")
                                 {
-                                    var isU = db.User_Users.FirstOrDefault(u => u.openId == dm.openId);
-                                    isOk = isOk && (isU != null);
+                                    var user = db.User_Users.FirstOrDefault(u => u.openId == dm.openId);
+                                    isOk = isOk && (user != null);
                                     isOk = isOk && (dm.openId != m.lOpenId);
                                 }
                                 if (dm.lOpenId != "")
                                 {
-                                    var isU = db.User_Users.FirstOrDefault(u => u.openId == dm.lOpenId);
-                                    isOk = isOk && (isU != null);
+                                    var user = db.User_Users.FirstOrDefault(u => u.openId == dm.lOpenId);
+                                    isOk = isOk && (user != null);
                                     isOk = isOk && (dm.lOpenId != m.openId);
                                 }
                                 // On a failed check nothing is saved, but the modify log below is
                                 // still written.
                                 if (isOk)
                                 {
-                                    h.Update(m);
+                                    dao.Update(m);
                                 }
                                 else
                                 {
@@ -235,7 +235,7 @@ namespace velroVik.admin.page.ashx.team
                             }
                             else
                             {
-                                statusCode = 1001;
+                                statusCode = (int)StatusCodeEnum.Warning;
                                 info = "分类名称已存在";
                             }
                         }

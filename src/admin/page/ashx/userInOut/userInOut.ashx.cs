@@ -48,7 +48,7 @@ namespace velroVik.admin.page.ashx.userInOut
         private bool isCheck = true;
         public override void AjaxProcess(HttpContext context)
         {
-            BaseDao<User_InOutDetail> h = new BaseDao<User_InOutDetail>();
+            BaseDao<User_InOutDetail> dao = new BaseDao<User_InOutDetail>();
             context.Response.ContentType = "text/plain";
             //获取行为
             var act = context.Request.Params["act"];

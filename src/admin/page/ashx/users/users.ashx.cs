@@ -39,7 +39,7 @@ namespace velroVik.admin.page.ashx.users
         private bool isCheck = true;
         public override void AjaxProcess(HttpContext context)
         {
-            BaseDao<User_Users> h = new BaseDao<User_Users>();
+            BaseDao<User_Users> dao = new BaseDao<User_Users>();
             context.Response.ContentType = "text/plain";
             //获取行为
             var act = context.Request.Params["act"];

@@ -123,7 +123,7 @@ namespace velroVik.admin.page.ashx.with
             {
                 ResultData result = new ResultData();
                 int code = (int)StatusCodeEnum.OK;
-                string info = ((StatusCodeEnum)StatusCodeEnum.OK).GetEnumText();
+                string info = StatusCodeEnum.OK.GetEnumText();
                 try
                 {
                     // With isCheck on, approving needs the updateStatus button permission;
@@ -131,7 +131,7 @@ namespace velroVik.admin.page.ashx.with
                     if (isCheck && !permission.buttonIds.Split(',').Contains(((int)Configure.operEnum.updateStatus).ToString()))
                     {
                         code = (int)StatusCodeEnum.Forbidden;
-                        info = ((StatusCodeEnum)StatusCodeEnum.Forbidden).GetEnumText();
+                        info = StatusCodeEnum.Forbidden.GetEnumText();
                     }
                     else
                     {
@@ -193,7 +193,7 @@ namespace velroVik.admin.page.ashx.with
                             else
                             {
                                 code = (int)StatusCodeEnum.User_InvalidImportData;
-                                info = ((StatusCodeEnum)StatusCodeEnum.User_InvalidImportData).GetEnumText();
+                                info = StatusCodeEnum.User_InvalidImportData.GetEnumText();
                             }
                         }
                         //記錄操作日志
@@ -203,7 +203,7 @@ namespace velroVik.admin.page.ashx.with
                 catch (Exception ex)
                 {
                     code = (int)StatusCodeEnum.InternalServerError;
-                    info = ((StatusCodeEnum)StatusCodeEnum.InternalServerError).GetEnumText();
+                    info = StatusCodeEnum.InternalServerError.GetEnumText();
                     LogHelper.ErrorLog(this.GetType(), ex);
                 }
                 finally
@@ -221,7 +221,7 @@ namespace velroVik.admin.page.ashx.with
             {
                 ResultData result = new ResultData();
                 int code = (int)StatusCodeEnum.OK;
-                string info = ((StatusCodeEnum)StatusCodeEnum.OK).GetEnumText();
+                string info = StatusCodeEnum.OK.GetEnumText();
 
                 try
                 {
@@ -229,7 +229,7 @@ namespace velroVik.admin.page.ashx.with
                     if (isCheck && !permission.buttonIds.Split(',').Contains(((int)Configure.operEnum.setZero).ToString()))
                     {
                         code = (int)StatusCodeEnum.Forbidden;
-                        info = ((StatusCodeEnum)StatusCodeEnum.Forbidden).GetEnumText();
+                        info = StatusCodeEnum.Forbidden.GetEnumText();
                     }
                     else
                     {
@@ -262,7 +262,7 @@ namespace velroVik.admin.page.ashx.with
                             else
                             {
                                 code = (int)StatusCodeEnum.Update_Error;
-                                info = ((StatusCodeEnum)StatusCodeEnum.Update_Error).GetEnumText();
+                                info = StatusCodeEnum.Update_Error.GetEnumText();
                             }
                         }
                         //記錄操作日志
@@ -272,7 +272,7 @@ namespace velroVik.admin.page.ashx.with
                 catch (Exception ex)
                 {
                     code = (int)StatusCodeEnum.InternalServerError;
-                    info = ((StatusCodeEnum)StatusCodeEnum.InternalServerError).GetEnumText();
+                    info = StatusCodeEnum.InternalServerError.GetEnumText();
                     LogHelper.ErrorLog(this.GetType(), ex);
                 }
                 finally
@@ -307,16 +307,16 @@ namespace velroVik.admin.page.ashx.with
             {
                 get
                 {
-                    string state = string.Empty;
+                    string stateName = string.Empty;
                     if (this.state.HasValue)
                     {
-                        state = Enum.GetName(typeof(Configure.WithState), this.state);
+                        stateName = Enum.GetName(typeof(Configure.WithState), this.state);
                     }
                     else
                     {
-                        state = null;
+                        stateName = null;
                     }
-                    return state;
+                    return stateName;
                 }
                 set { }
             }
