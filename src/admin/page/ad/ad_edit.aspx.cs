@@ -22,8 +22,8 @@ namespace velroVik.admin.page.ad
         protected void Page_Load(object sender, EventArgs e)
         {
             CheckRole(HttpContext.Current.Request.FilePath, isCheck);
-            NameValueCollection paramJson = HttpUtility.ParseQueryString(Request.QueryString["paramsPPP"]);
-            editId = string.IsNullOrEmpty(paramJson["editId"]) ? 0 : Convert.ToInt32(paramJson["editId"]);
+            NameValueCollection queryString = HttpUtility.ParseQueryString(Request.QueryString["paramsPPP"]);
+            editId = string.IsNullOrEmpty(queryString["editId"]) ? 0 : Convert.ToInt32(queryString["editId"]);
 
             if (!IsPostBack)
             {
@@ -144,7 +144,6 @@ namespace velroVik.admin.page.ad
         {
             try
             {
-                Model.Shop_AD feeObj = new Model.Shop_AD();
                 Model.Shop_AD checkModel;
                 if (editId == 0)
                 {
@@ -161,8 +160,7 @@ namespace velroVik.admin.page.ad
                             if (result)
                             {
                                 SetLog.SetOperLog(operLog, Request.Url.ToString().Split('/').Last().Split('?').First(), "广告查看", (int)OperatorType.Save, m);
-                                var str = HttpContext.Current.Request.Url.Query;
-                                Response.Redirect("ad_list.aspx" + str, false);
+                                Response.Redirect("ad_list.aspx" + HttpContext.Current.Request.Url.Query, false);
                             }
                             else
                             {
@@ -183,18 +181,17 @@ namespace velroVik.admin.page.ad
                 {
                     if (!isCheck || permission.buttonIds.Split(',').Contains(((int)OperatorType.Edit).ToString()))
                     {
-                        Model.Shop_AD oldModel = baseDao.GetById(editId);
+                        Model.Shop_AD ad = baseDao.GetById(editId);
                         checkModel = null;
                         if (checkModel == null)
                         {
-                            var oldEntity = BindHelper.CloneV2<Model.Shop_AD, Model.Shop_AD>.Trans(oldModel);
-                            SetValue(oldModel);
-                            var result = baseDao.Update(oldModel);
+                            var oldValue = BindHelper.CloneV2<Model.Shop_AD, Model.Shop_AD>.Trans(ad);
+                            SetValue(ad);
+                            var result = baseDao.Update(ad);
                             if (result)
                             {
-                                SetLog.SetOperLog(operLog, Request.Url.ToString().Split('/').Last().Split('?').First(), "广告查看", (int)OperatorType.Edit, oldModel, oldEntity);
-                                var str = HttpContext.Current.Request.Url.Query;
-                                Response.Redirect("ad_list.aspx" + str, false);
+                                SetLog.SetOperLog(operLog, Request.Url.ToString().Split('/').Last().Split('?').First(), "广告查看", (int)OperatorType.Edit, ad, oldValue);
+                                Response.Redirect("ad_list.aspx" + HttpContext.Current.Request.Url.Query, false);
                             }
                             else
                             {

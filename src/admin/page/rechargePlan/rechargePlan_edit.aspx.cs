@@ -71,8 +71,8 @@ namespace velroVik.admin.page.rechargePlan
                 Sys_RechargePlan query = new Sys_RechargePlan();
                 // The trimmed name is the only field used to look up an existing plan with that
                 // name.
-                query.rpName = txtRpName.Text.Trim().ToString();
-                Sys_RechargePlan dbOper = baseDao.GetEntityByQuery(query);
+                query.rpName = txtRpName.Text.Trim();
+                Sys_RechargePlan sameNamePlan = baseDao.GetEntityByQuery(query);
                 Sys_RechargePlan rechargePlan = null;
                 bool saveSuccess;
                 // 若Id为0，新增数据
@@ -83,7 +83,7 @@ namespace velroVik.admin.page.rechargePlan
                     if (isCheck == false || permission.buttonIds.Split(',').Contains(((int)buttonEnum.Add).ToString()))
                     {
                         // 判断充值方案是否已存在
-                        if (dbOper == null)
+                        if (sameNamePlan == null)
                         {
                             rechargePlan = new Sys_RechargePlan();
                             SetValue(rechargePlan);
@@ -96,11 +96,10 @@ namespace velroVik.admin.page.rechargePlan
                             {
                                 //添加修改日志
                                 SetLog.SetOperLog(this.operLog, Request.Url.ToString().Split('/').Last().Split('?').First(), "充值方案编辑", (int)buttonEnum.Add, rechargePlan);
-                                string query2 = System.Web.HttpContext.Current.Request.Url.Query;
                                 // The original query string is passed on so the list page gets the
                                 // same paramsP; false lets the request finish without an abort
                                 // exception.
-                                Response.Redirect("rechargePlan_list.aspx" + query2, false);
+                                Response.Redirect("rechargePlan_list.aspx" + System.Web.HttpContext.Current.Request.Url.Query, false);
                             }
                             else
                             {
@@ -124,7 +123,7 @@ namespace velroVik.admin.page.rechargePlan
                     {
                         rechargePlan = baseDao.GetById(editId);
                         // 判断充值方案是否已存在
-                        if (dbOper == null || (dbOper != null && rechargePlan.rpName == txtRpName.Text.Trim()))
+                        if (sameNamePlan == null || (sameNamePlan != null && rechargePlan.rpName == txtRpName.Text.Trim()))
                         {
                             // The copy is taken before SetValue overwrites the entity, so the log
                             // can record old and new values.
@@ -136,8 +135,7 @@ namespace velroVik.admin.page.rechargePlan
                             {
                                 //添加修改日志
                                 SetLog.SetOperLog(this.operLog, Request.Url.ToString().Split('/').Last().Split('?').First(), "充值方案编辑", (int)buttonEnum.Update, rechargePlan, oldValue);
-                                string query2 = System.Web.HttpContext.Current.Request.Url.Query;
-                                Response.Redirect("rechargePlan_list.aspx" + query2, false);
+                                Response.Redirect("rechargePlan_list.aspx" + System.Web.HttpContext.Current.Request.Url.Query, false);
                             }
                             else
                             {

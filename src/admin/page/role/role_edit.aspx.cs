@@ -36,10 +36,10 @@ namespace velroVik.admin.page.role
             {
                 if (editId != 0)
                 {
-                    Sys_Role devModelType = baseDao.GetById(editId);
+                    Sys_Role role = baseDao.GetById(editId);
 
-                    txtRoleName.Text = devModelType.roleName;
-                    txaDescription.Value = devModelType.description;
+                    txtRoleName.Text = role.roleName;
+                    txaDescription.Value = role.description;
                 }
             }
             catch (Exception ex)
@@ -67,7 +67,7 @@ namespace velroVik.admin.page.role
                     // The name is not trimmed here, unlike the recharge plan page, so names that
                     // differ only in spaces count as different.
                     query.roleName = txtRoleName.Text;
-                    Sys_Role dbOper = baseDao.GetEntityByQuery(query);
+                    Sys_Role sameNameRole = baseDao.GetEntityByQuery(query);
 
                     // 若Id为0，新增数据
                     Sys_Role role = null;
@@ -75,7 +75,7 @@ namespace velroVik.admin.page.role
                     {
                         if (_flag_Add_Edit_Btn == false || permission.buttonIds.Split(',').Contains(((int)buttonEnum.Add).ToString()))
                         {
-                            if (dbOper == null)
+                            if (sameNameRole == null)
                             {
                                 role = new Sys_Role();
                                 SetValue(role);
@@ -113,7 +113,7 @@ namespace velroVik.admin.page.role
                         {
                             role = baseDao.GetById(editId);
                             // 判断权限是否已存在
-                            if (dbOper == null || (dbOper != null && role.roleName == txtRoleName.Text))
+                            if (sameNameRole == null || (sameNameRole != null && role.roleName == txtRoleName.Text))
                             {
                                 Sys_Role oldValue = BindHelper.CloneV2<Sys_Role, Sys_Role>.Trans(role);
                                 SetValue(role);
@@ -152,8 +152,7 @@ namespace velroVik.admin.page.role
                 // alert.
                 if (success)
                 {
-                    string query2 = System.Web.HttpContext.Current.Request.Url.Query;
-                    Response.Redirect("role_list.aspx" + query2, false);
+                    Response.Redirect("role_list.aspx" + System.Web.HttpContext.Current.Request.Url.Query, false);
                 }
             }
             catch (Exception ex)
