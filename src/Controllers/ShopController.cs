@@ -35,7 +35,7 @@ namespace velroVik.Controllers
         {
             ResultDataInt resultInfo = new ResultDataInt();
 
-            int statusCode = 200;
+            int statusCode = (int)StatusCodeEnum._200;
             string info = EnumExtension.GetEnumText(StatusCodeEnum._200);
             try
             {
@@ -53,16 +53,14 @@ namespace velroVik.Controllers
                         string sqlNo = "select isnull(MAX(cast(REPLACE(shopNo,'tc','') as int)),0) from Shop_Shop";
                         var tcno = (db.Database.SqlQuery<int>(sqlNo).FirstOrDefault() + 1).ToString();
                         tcno = tcno == "1" ? "106391650" : tcno;
-                        string expTc = tcno;
 
                         string tc = "";
-                        for (int i = 0; i < expTc.Length; i++)
+                        for (int i = 0; i < tcno.Length; i++)
                         {
-                            int[] intSeates = new int[] { 2, 4, 7 };
-                            string tv = expTc.Substring(i, 1);
-                            int v = Convert.ToInt32(tv);
+                            int[] avoidedDigits = new int[] { 2, 4, 7 };
+                            int v = Convert.ToInt32(tcno.Substring(i, 1));
 
-                            if (intSeates.Contains(v))
+                            if (avoidedDigits.Contains(v))
                             {
                                 tc += (v + 1).ToString();
                             }
@@ -113,7 +111,7 @@ namespace velroVik.Controllers
             }
             catch (Exception exc)
             {
-                statusCode = 500;
+                statusCode = (int)StatusCodeEnum._500;
                 info = EnumExtension.GetEnumText(StatusCodeEnum._500);
                 LogHelper.ErrorLog(this.GetType(), exc);
             }
@@ -135,7 +133,7 @@ namespace velroVik.Controllers
         {
             ResultDataInt resultInfo = new ResultDataInt();
 
-            int statusCode = 200;
+            int statusCode = (int)StatusCodeEnum._200;
             string info = EnumExtension.GetEnumText(StatusCodeEnum._200);
             try
             {
@@ -174,7 +172,7 @@ namespace velroVik.Controllers
             }
             catch (Exception exc)
             {
-                statusCode = 500;
+                statusCode = (int)StatusCodeEnum._500;
                 info = EnumExtension.GetEnumText(StatusCodeEnum._500);
                 LogHelper.ErrorLog(this.GetType(), exc);
             }

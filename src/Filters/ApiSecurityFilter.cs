@@ -122,8 +122,7 @@ namespace velroVik.Filters
                         #endregion
                             #region 请求数据
                             tokenStr = token.SignToken.ToString();
-                            var context = HttpContext.Current;
-                            var queryString = context.Request.QueryString;
+                            var queryString = HttpContext.Current.Request.QueryString;
                             string parameterStr = string.Empty;
                             switch (requestMethod)
                             {
@@ -132,7 +131,6 @@ namespace velroVik.Filters
                                     var stream = HttpContext.Current.Request.InputStream;
                                     // Parameter binding may have read the body already: read it from the start.
                                     stream.Position = 0;
-                                    string content = string.Empty;
                                     StreamReader sr = new StreamReader(stream);
                                     parameterStr = sr.ReadToEnd();
                                     break;
@@ -177,8 +175,7 @@ namespace velroVik.Filters
                             #endregion
 
                             #region 验签
-                            bool flag = SignExtension.Validate(timeStamp, nonceStr, sId, tokenStr, parameterStr, signature);
-                            if (!flag)
+                            if (!SignExtension.Validate(timeStamp, nonceStr, sId, tokenStr, parameterStr, signature))
                             {
                                 resultData = new ResultObj<Token>();
                                 resultData.statusCode = (int)StatusCodeEnum._406;

@@ -87,8 +87,7 @@ namespace velroVik.Filters
                     #endregion
 
                     #region 请求数据
-                    var context = HttpContext.Current;
-                    var queryString = context.Request.QueryString;
+                    var queryString = HttpContext.Current.Request.QueryString;
                     string parameterStr = string.Empty;
                     switch (requestMethod)
                     {
@@ -97,7 +96,6 @@ namespace velroVik.Filters
                             var stream = HttpContext.Current.Request.InputStream;
                             // Parameter binding may have read the body already: read it from the start.
                             stream.Position = 0;
-                            string content = string.Empty;
                             StreamReader sr = new StreamReader(stream);
                             parameterStr = sr.ReadToEnd();
                             break;
@@ -142,8 +140,7 @@ namespace velroVik.Filters
                     #endregion
 
                     #region 验签
-                    bool flag = SignExtension.Validate(timeStamp, nonceStr, sId, "", parameterStr, signature);
-                    if (!flag)
+                    if (!SignExtension.Validate(timeStamp, nonceStr, sId, "", parameterStr, signature))
                     {
                         resultData = new ResultObj<Token>();
                         resultData.statusCode = (int)StatusCodeEnum._406;

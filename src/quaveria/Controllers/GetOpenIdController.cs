@@ -38,19 +38,16 @@ namespace quaveria.Controllers
         {
             ResultData resultInfo = new ResultData();
 
-            int statusCode = 200;
+            int statusCode = (int)StatusCodeEnum._200;
             string info = EnumExtension.GetEnumText(StatusCodeEnum._200);
             try
             {
-                string res = string.Empty;
-
                 string url = System.Configuration.ConfigurationManager.AppSettings["WeChatApiUrl"] + "/sns/jscode2session?appid=YOUR_APP_ID&secret=YOUR_APP_SECRET&js_code=" + entity.code + "&grant_type=authorization_code";
-                res = RequestHelper.RequestGet(url);
-                resultInfo.body = res;
+                resultInfo.body = RequestHelper.RequestGet(url);
             }
             catch (System.Exception exc)
             {
-                statusCode = 500;
+                statusCode = (int)StatusCodeEnum._500;
                 info = EnumExtension.GetEnumText(StatusCodeEnum._500);
                 LogHelper.ErrorLog(this.GetType(), exc);
             }
@@ -70,7 +67,7 @@ namespace quaveria.Controllers
         {
             ResultObj<AuthorizationResult> resultInfo = new ResultObj<AuthorizationResult>();
 
-            int statusCode = 200;
+            int statusCode = (int)StatusCodeEnum._200;
             string info = EnumExtension.GetEnumText(StatusCodeEnum._200);
             try
             {
@@ -89,16 +86,14 @@ namespace quaveria.Controllers
                         string sqlNo = "select isnull(MAX(cast(tcNO as int)),0) from User_Users ";
                         var tcno = (db.Database.SqlQuery<int>(sqlNo).FirstOrDefault() + 1).ToString();
                         tcno = tcno == "1" ? "106391650" : tcno;
-                        string expTc = tcno;
 
                         string tc = "";
-                        for (int i = 0; i < expTc.Length; i++)
+                        for (int i = 0; i < tcno.Length; i++)
                         {
-                            int[] intSeates = new int[] { 2, 4, 7 };
-                            string tv = expTc.Substring(i, 1);
-                            int v = Convert.ToInt32(tv);
+                            int[] avoidedDigits = new int[] { 2, 4, 7 };
+                            int v = Convert.ToInt32(tcno.Substring(i, 1));
 
-                            if (intSeates.Contains(v))
+                            if (avoidedDigits.Contains(v))
                             {
                                 tc += (v + 1).ToString();
                             }
@@ -135,7 +130,7 @@ namespace quaveria.Controllers
             }
             catch (System.Exception exc)
             {
-                statusCode = 500;
+                statusCode = (int)StatusCodeEnum._500;
                 info = EnumExtension.GetEnumText(StatusCodeEnum._500);
                 LogHelper.ErrorLog(this.GetType(), exc);
             }
