@@ -80,7 +80,7 @@ namespace Swagger.StandIn
             return "T:" + TypeName(t);
         }
 
-        /// <summary>"P:Namespace.Type.Property".</summary>
+        /// <summary>"P:Namespace.Type.Property", or "F:Namespace.Type.Field" for a field.</summary>
         public static string PropertyMember(MemberInfo p)
         {
             return (p is FieldInfo ? "F:" : "P:") + TypeName(p.DeclaringType) + "." + p.Name;

@@ -125,17 +125,17 @@ namespace velroVik.Tests
         {
             var filter = (ActionFilterAttribute)Activator.CreateInstance(filterType);
             string ts = Now();
-            string token = filterType == typeof(ApiSecurityFilter) ? FilterTests.token.ToString() : "";
+            string signToken = filterType == typeof(ApiSecurityFilter) ? token.ToString() : "";
             // missing or bad headers
             Assert.Equal(400, Run(filter, "GET", "a=1", null, ts, "n1", "x"));
             Assert.Equal(400, Run(filter, "GET", "a=1", "seven", ts, "n1", "x"));
             // a timestamp older than UrlExpireTime
             string old = (long.Parse(ts) - 301 * 1000).ToString();
-            Assert.Equal(407, Run(filter, "GET", "a=1", "7", old, "n1", Md5(old + "n1" + "7" + token + "a1")));
+            Assert.Equal(407, Run(filter, "GET", "a=1", "7", old, "n1", Md5(old + "n1" + "7" + signToken + "a1")));
             // a signature that does not cover the query sent
-            Assert.Equal(406, Run(filter, "GET", "a=2", "7", ts, "n1", Md5(ts + "n1" + "7" + token + "a1")));
+            Assert.Equal(406, Run(filter, "GET", "a=2", "7", ts, "n1", Md5(ts + "n1" + "7" + signToken + "a1")));
             // a method other than GET and POST
-            Assert.Equal(405, Run(filter, "PUT", "", "7", ts, "n1", Md5(ts + "n1" + "7" + token)));
+            Assert.Equal(405, Run(filter, "PUT", "", "7", ts, "n1", Md5(ts + "n1" + "7" + signToken)));
         }
 
         [Fact]
